@@ -1,0 +1,34 @@
+using System;
+
+namespace Utils.Enums
+{
+    /// <summary>
+    /// Bits combine into one request. LargeIcon is 0, so large is the result whenever SmallIcon and
+    /// ShellIconSize are both absent.
+    /// </summary>
+    [Flags]
+    public enum ShGetFileInfoFlags : uint
+    {
+        AddOverlays = 0x000000020,         // apply the appropriate overlays
+        AttrSpecified = 0x000020000,       // get only specified attributes
+        Attributes = 0x000000800,          // get attributes
+        DisplayName = 0x000000200,         // get display name
+        Exetype = 0x000002000,             // return exe type
+        Icon = 0x000000100,                // get icon
+        IconLocation = 0x000001000,        // get icon location
+        /// <summary>
+        /// Being zero, this flag cannot be detected with HasFlag.
+        /// </summary>
+        LargeIcon = 0x000000000,           // get large icon
+        LinkOverlay = 0x000008000,         // put a link overlay on icon
+        OpenIcon = 0x000000002,            // get open icon
+        OverlayIndex = 0x000000040,        // get the index of the overlay
+        Pidl = 0x000000008,                // pszPath is a pidl
+        Selected = 0x000010000,            // show icon in selected state
+        ShellIconSize = 0x000000004,       // get shell size icon
+        SmallIcon = 0x000000001,           // get small icon
+        SysIconIndex = 0x000004000,        // get system icon index
+        TypeName = 0x000000400,            // get type name
+        UseFileAttributes = 0x000000010    // use passed dwFileAttribute
+    }
+}
