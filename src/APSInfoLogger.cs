@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Threading;
-using Utils.LoggerWriters;
 using Utils.ResultsLog;
 using UtilsInterfaces;
 using log4net;

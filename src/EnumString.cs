@@ -1,4 +1,5 @@
 using System.Reflection;
+using APSCommon.Interfaces;
 
 namespace Utils
 {

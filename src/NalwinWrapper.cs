@@ -45,6 +45,14 @@ namespace Utils
 
             return true;
         }
+
+        /// <summary>
+        /// Releases what Initialize took from the NAL library.
+        /// </summary>
+        static public void Exit()
+        {
+            Initialization.ExitOs();
+        }
     
 	}
 }

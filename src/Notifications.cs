@@ -15,7 +15,7 @@ namespace Utils
     /// <summary>
     /// A process-wide event; subscribers stay attached until RemoveEventHandlers is called.
     /// </summary>
-    public static class Notifications
+    public class Notifications
     {
         public static event EventHandler<NotifyEventArgs> NotifyEvent;
 

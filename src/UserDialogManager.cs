@@ -1,5 +1,4 @@
 using System;
-using APS.DAL.Model;
 
 namespace Utils
 {

@@ -97,6 +97,14 @@ namespace Utils
         }
 
         /// <summary>
+        /// Get the value attribute of an Element under Root (a FIT image setting)
+        /// </summary>
+        public static string GetValueFromXml(string FilePath, string Root, string Element)
+        {
+            return GetValueFromXml(FilePath, Root, Element, "value");
+        }
+
+        /// <summary>
         ///  Get Value from an XMLFile
         /// </summary>
         /// <param name="FilePath">Path to XML File</param>

@@ -3,7 +3,6 @@ using System;
 using System.Text.RegularExpressions;
 using Utils.Exceptions;
 using System.Xml.Serialization;
-using Utils.Parsers;
 using log4net;
 
 namespace Utils.GlobalParameter

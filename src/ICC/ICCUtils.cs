@@ -8,7 +8,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
-using UtilsInterfaces.Exceptions;
 using vProSystemAccessLib;
 
 namespace Utils.ICC

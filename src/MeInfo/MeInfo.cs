@@ -33,7 +33,6 @@ using Intel.Manageability.PowerPackages;
 using vProSystemAccessLib;
 using vProSystemAccessLib.AMTHIMessages;
 using vProSystemAccessLib.FWUMessages;
-using UtilsInterface;
 
 namespace Utils.MeInfo
 {
@@ -268,7 +267,7 @@ namespace Utils.MeInfo
                     _debugLog.Debug("--> GET WLANVersion");
                 }
                 var lParser = new ParseString();
-                var result = lParser.parseInfoOutput(MeInfoUtils.GetMeInfoField(WLANDriverVersion, MeInfoTool.Path, MeInfoTool.Command,_osBits64),
+                var result = lParser.parseInfoOutput(Utils.MeInfoUtils.GetMeInfoField(WLANDriverVersion, MeInfoTool.Path, MeInfoTool.Command,_osBits64),
                                                      WLANDriverVersion);
                 if (_debugLog.IsDebugEnabled)
                 {
@@ -288,7 +287,7 @@ namespace Utils.MeInfo
                 }
                 _debugLog.DebugFormat("MeInfoFullPath {0},{1}",
                     MeInfoTool.Path, MeInfoTool.Command);
-                string getMEInfoLog = MeInfoUtils.RunMeInfoExecutable(MeInfoTool.Path,MeInfoTool.Command, "",20000);
+                string getMEInfoLog = Utils.MeInfoUtils.RunMeInfoExecutable(MeInfoTool.Path,MeInfoTool.Command, "",20000);
                 if (_debugLog.IsDebugEnabled)
                 {
                     _debugLog.DebugFormat("<-- GET MeInfo Log = {0}", getMEInfoLog);
@@ -306,7 +305,7 @@ namespace Utils.MeInfo
             }
             _debugLog.DebugFormat("MeInfoFullPath {0},{1}",
                 MeInfoTool.Path, MeInfoTool.Command);
-            string result = MeInfoUtils.RunMeInfoExecutable(MeInfoTool.Path,MeInfoTool.Command, command,20000);
+            string result = Utils.MeInfoUtils.RunMeInfoExecutable(MeInfoTool.Path,MeInfoTool.Command, command,20000);
             if (_debugLog.IsDebugEnabled)
             {
                 _debugLog.DebugFormat("<-- GET MeInfo Log = {0}", result);
@@ -322,7 +321,7 @@ namespace Utils.MeInfo
             get
             {
                 var lParser = new ParseString();
-                var result = lParser.parseInfoOutput(MeInfoUtils.GetMeInfoField(FWVersionLabel, MeInfoTool.Path, MeInfoTool.Command, _osBits64), FWVersionLabel); 
+                var result = lParser.parseInfoOutput(Utils.MeInfoUtils.GetMeInfoField(FWVersionLabel, MeInfoTool.Path, MeInfoTool.Command, _osBits64), FWVersionLabel); 
                 if (_debugLog.IsDebugEnabled)
                 {
                     _debugLog.Debug("--> FirmwareVersion()");
@@ -344,8 +343,8 @@ namespace Utils.MeInfo
                 var temp = new List<uint>();
                 try
                 {
-                    string result1 = lParser.parseInfoOutput(MeInfoUtils.GetMeInfoField(JEDECID1, MeInfoTool.Path, MeInfoTool.Command, _osBits64), JEDECID1);
-                    string result2 = lParser.parseInfoOutput(MeInfoUtils.GetMeInfoField(JEDECID2, MeInfoTool.Path, MeInfoTool.Command, _osBits64), JEDECID2);
+                    string result1 = lParser.parseInfoOutput(Utils.MeInfoUtils.GetMeInfoField(JEDECID1, MeInfoTool.Path, MeInfoTool.Command, _osBits64), JEDECID1);
+                    string result2 = lParser.parseInfoOutput(Utils.MeInfoUtils.GetMeInfoField(JEDECID2, MeInfoTool.Path, MeInfoTool.Command, _osBits64), JEDECID2);
 
                     if (!(result1.Equals("Unknown")) && (!(result1.Equals("0"))) && (!String.IsNullOrEmpty(result1)) && (!(result1.Equals("N/A"))))
                     {
@@ -427,7 +426,7 @@ namespace Utils.MeInfo
                     _debugLog.Debug("--> Sku");
                 }
                 var lParser = new ParseString();
-                var result = lParser.parseInfoOutput(MeInfoUtils.GetMeInfoField(STR_FWCapabilities, MeInfoTool.Path, MeInfoTool.Command, _osBits64), STR_FWCapabilities);
+                var result = lParser.parseInfoOutput(Utils.MeInfoUtils.GetMeInfoField(STR_FWCapabilities, MeInfoTool.Path, MeInfoTool.Command, _osBits64), STR_FWCapabilities);
                 if (_debugLog.IsDebugEnabled)
                 {
                     _debugLog.DebugFormat("<-- Sku = {0}", result);
@@ -560,7 +559,7 @@ namespace Utils.MeInfo
                     _debugLog.Debug("--> MEBxVersion()");
                 }
                 var lParser = new ParseString();
-                var result = lParser.parseInfoOutput(MeInfoUtils.GetMeInfoField(STR_MEBxVersion, MeInfoTool.Path, MeInfoTool.Command, _osBits64), STR_MEBxVersion);
+                var result = lParser.parseInfoOutput(Utils.MeInfoUtils.GetMeInfoField(STR_MEBxVersion, MeInfoTool.Path, MeInfoTool.Command, _osBits64), STR_MEBxVersion);
                 if (_debugLog.IsDebugEnabled)
                 {
                     _debugLog.DebugFormat("<-- MEBxVersion() = {0}", result);
@@ -581,7 +580,7 @@ namespace Utils.MeInfo
                     _debugLog.Debug("--> NFC FW Version");
                 }
                 var lParser = new ParseString();
-                var result = lParser.parseInfoOutput(MeInfoUtils.GetMeInfoField(NfcFwVersionLabel, MeInfoTool.Path, MeInfoTool.Command, _osBits64), NfcFwVersionLabel);
+                var result = lParser.parseInfoOutput(Utils.MeInfoUtils.GetMeInfoField(NfcFwVersionLabel, MeInfoTool.Path, MeInfoTool.Command, _osBits64), NfcFwVersionLabel);
                 if (_debugLog.IsDebugEnabled)
                 {
                     _debugLog.DebugFormat("<-- NFC FW Version = {0}", result);
@@ -602,7 +601,7 @@ namespace Utils.MeInfo
                     _debugLog.Debug("--> NFC Loader Version");
                 }
                 var lParser = new ParseString();
-                var result = lParser.parseInfoOutput(MeInfoUtils.GetMeInfoField(NfcLoaderVersionLabel, MeInfoTool.Path, MeInfoTool.Command, _osBits64), NfcLoaderVersionLabel);
+                var result = lParser.parseInfoOutput(Utils.MeInfoUtils.GetMeInfoField(NfcLoaderVersionLabel, MeInfoTool.Path, MeInfoTool.Command, _osBits64), NfcLoaderVersionLabel);
                 if (_debugLog.IsDebugEnabled)
                 {
                     _debugLog.DebugFormat("<-- NFC Loader Version = {0}", result);
@@ -623,7 +622,7 @@ namespace Utils.MeInfo
                     _debugLog.Debug("--> NFC Radio Type");
                 }
                 var lParser = new ParseString();
-                var result = lParser.parseInfoOutput(MeInfoUtils.GetMeInfoField(NfcRadioTypeLabel, MeInfoTool.Path, MeInfoTool.Command, _osBits64), NfcRadioTypeLabel);
+                var result = lParser.parseInfoOutput(Utils.MeInfoUtils.GetMeInfoField(NfcRadioTypeLabel, MeInfoTool.Path, MeInfoTool.Command, _osBits64), NfcRadioTypeLabel);
                 if (_debugLog.IsDebugEnabled)
                 {
                     _debugLog.DebugFormat("<-- NFC Radio Type = {0}", result);
@@ -761,7 +760,7 @@ namespace Utils.MeInfo
             {
                 var lParser = new ParseString();
                 return
-                    lParser.parseInfoOutput(MeInfoUtils.GetMeInfoField(MCodeMismatchLabel, MeInfoTool.Path, MeInfoTool.Command, _osBits64), MCodeMismatchLabel);
+                    lParser.parseInfoOutput(Utils.MeInfoUtils.GetMeInfoField(MCodeMismatchLabel, MeInfoTool.Path, MeInfoTool.Command, _osBits64), MCodeMismatchLabel);
             }
         }
 
@@ -773,7 +772,7 @@ namespace Utils.MeInfo
             get
             {
                 var lParser = new ParseString();
-                var result = lParser.parseInfoOutput(MeInfoUtils.GetMeInfoField(MCodeInstalledLabel, MeInfoTool.Path, MeInfoTool.Command, _osBits64), MCodeInstalledLabel);
+                var result = lParser.parseInfoOutput(Utils.MeInfoUtils.GetMeInfoField(MCodeInstalledLabel, MeInfoTool.Path, MeInfoTool.Command, _osBits64), MCodeInstalledLabel);
                 return result;
             }
         }
@@ -786,7 +785,7 @@ namespace Utils.MeInfo
             get
             {
                 var lParser = new ParseString();
-                var result = lParser.parseInfoOutput(MeInfoUtils.GetMeInfoField(MCodeRequiredLabel, MeInfoTool.Path, MeInfoTool.Command, _osBits64), MCodeRequiredLabel);
+                var result = lParser.parseInfoOutput(Utils.MeInfoUtils.GetMeInfoField(MCodeRequiredLabel, MeInfoTool.Path, MeInfoTool.Command, _osBits64), MCodeRequiredLabel);
                 return result;
             }
         }
@@ -799,7 +798,7 @@ namespace Utils.MeInfo
             get
             {
                 var lParser = new ParseString();
-                var result = lParser.parseInfoOutput(MeInfoUtils.GetMeInfoField(FirmwareWLANLabel, MeInfoTool.Path, MeInfoTool.Command, _osBits64), FirmwareWLANLabel);
+                var result = lParser.parseInfoOutput(Utils.MeInfoUtils.GetMeInfoField(FirmwareWLANLabel, MeInfoTool.Path, MeInfoTool.Command, _osBits64), FirmwareWLANLabel);
                 return result;
             }
         }
@@ -812,7 +811,7 @@ namespace Utils.MeInfo
             get
             {
                 var lParser = new ParseString();
-                var result = lParser.parseInfoOutput(MeInfoUtils.GetMeInfoField(HardwareWLANLabel, MeInfoTool.Path, MeInfoTool.Command, _osBits64), HardwareWLANLabel);
+                var result = lParser.parseInfoOutput(Utils.MeInfoUtils.GetMeInfoField(HardwareWLANLabel, MeInfoTool.Path, MeInfoTool.Command, _osBits64), HardwareWLANLabel);
                 return result;
             }
         }
@@ -1036,7 +1035,7 @@ namespace Utils.MeInfo
             _debugLog.DebugFormat("_os bits = {0}", _osBits64);
 
             var lParser = new ParseString();
-            var result = lParser.parseInfoOutput(MeInfoUtils.GetMeInfoField(label, MeInfoTool.Path, MeInfoTool.Command, _osBits64), label);
+            var result = lParser.parseInfoOutput(Utils.MeInfoUtils.GetMeInfoField(label, MeInfoTool.Path, MeInfoTool.Command, _osBits64), label);
             _debugLog.DebugFormat("lblVal= {0}", result);
             _debugLog.DebugFormat("End of GetMEInfoLabelValue()");
             return result;

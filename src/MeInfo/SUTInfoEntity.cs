@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Management;
 using vProSystemAccessLib;
-using Utils.Common;
 using PowerDataStructure;
 using PetsPowerDataStructure;
 
