@@ -416,7 +416,6 @@ namespace Utils
         {
             PIGeneral.AsyncProcessList.SetExitCode(_proc.ProcessName, _proc.ExitCode);
             ExitCode = _proc.ExitCode;
-            if (_proc != null) { _proc.Dispose(); }
         }
 
         private void UpdateOutput(Object sender, EventArgs e)
@@ -481,11 +480,14 @@ namespace Utils
             else
             {
                 returnfromwaitforexit = proc.WaitForExit(timeout.Value);
+                // The readers of the redirected output finish only after a wait without a limit.
+                if (returnfromwaitforexit) proc.WaitForExit();
             }
 
             if (!proc.HasExited)
             {
                 proc.Kill();
+                proc.WaitForExit();
             }
             ExitCode = proc.ExitCode;
             if (!returnfromwaitforexit)

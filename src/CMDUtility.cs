@@ -496,11 +496,16 @@ namespace Utils
             else
             {
                 result = proc.WaitForExit(timeout.Value);
+                // The readers of the redirected output finish only after a wait without a limit.
+                if (result) proc.WaitForExit();
             }
 
             // Kill before reading ExitCode, which throws while the process is still running.
             if (!proc.HasExited)
+            {
                 proc.Kill();
+                proc.WaitForExit();
+            }
 
             ExitCode = proc.ExitCode;
 
