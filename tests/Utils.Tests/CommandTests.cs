@@ -54,3 +54,29 @@ namespace Utils.Tests
         }
     }
 }
+
+namespace Utils.Tests
+{
+    public class CommandUtilityTests
+    {
+        /// <summary>
+        /// CMDUtility splits paths at backslashes only, so on this machine no tool path passes its
+        /// check and the run ends in FileNotFoundException; its checks read the run's exit code
+        /// and output as the run stores them.
+        /// </summary>
+        [Fact]
+        public void CmdUtilityRefusesAMissingToolAndVerifiesTheRun()
+        {
+            Agent.Start();
+            var cmd = new CMDUtility();
+            Assert.Throws<FileNotFoundException>(() => cmd.RunCommandLine(".\\tools", "missing.exe", "", 1000, out _, out _));
+            cmd.ExitCode = 4;
+            CMDUtility.Output = "args a b";
+            IResultLogger logger = new RecordsLogger();
+            Assert.True(CMDUtility.VerifyExitCode(4, ref logger));
+            Assert.False(CMDUtility.VerifyExitCode(0, ref logger));
+            Assert.True(CMDUtility.VerifyOutput("a b", ref logger));
+            Assert.False(CMDUtility.VerifyOutputbyRegex("^b", ref logger));
+        }
+    }
+}

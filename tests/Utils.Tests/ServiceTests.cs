@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Utils.AgentCommunication;
 using Xunit;
 
 namespace Utils.Tests
@@ -23,6 +24,16 @@ namespace Utils.Tests
                 Notifications.RemoveEventHandlers();
             }
             Assert.Equal(new[] { Notification.AbortRequest, Notification.PauseRequest }, seen.ToArray());
+        }
+
+        [Fact]
+        public void AgentCommunicationGivesTheAgentVersion()
+        {
+            Agent.Start();
+            using (var service = new Loopback<IAgentCommunication>(typeof(AgentCommunication.AgentCommunication)))
+            {
+                Assert.Equal("1.0.0.0", service.Client.ActiveAgentVersion);
+            }
         }
     }
 }
