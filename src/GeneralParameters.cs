@@ -140,6 +140,7 @@ namespace Utils
             {
                 serializer.Serialize(textWriter, _singleton);
                 // Rereads the file's access rules and writes them back onto the same file.
+                if (System.Environment.OSVersion.Platform == System.PlatformID.Win32NT)
                 File.SetAccessControl(AppConfig.GeneralParametersXML, new FileSecurity(AppConfig.GeneralParametersXML, AccessControlSections.Access));
             }
         }

@@ -8,6 +8,7 @@ namespace Utils
     /// Service for handling application REMOTE_INTERFACE using in connection with GUI inside PETS network.
     /// </summary>
     [ServiceContract(Namespace = "http://namespaces.pets.example")]
+    [ContractServiceName(ServiceName = "UserApplicationsManager")]
     public interface IUserApplicationsManager
     {
         /// <summary>

@@ -33,7 +33,8 @@ namespace Utils.FileSystemService
                 {
                     throw new FileNotFoundException("File not found", filePath);
                 }
-                using (FileStream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
+                // WCF sends the stream after this returns and closes it then.
+                FileStream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
                 {
                     result.FileName = Path.GetFileName(filePath);
                     result.Length = stream.Length;
@@ -48,7 +49,6 @@ namespace Utils.FileSystemService
             }
             finally
             {
-                result.Dispose();
             }
         }
 
@@ -96,6 +96,7 @@ namespace Utils.FileSystemService
 
             using (FileStream fileStream = new FileStream(destinationFileName, FileMode.Create, FileAccess.Write, FileShare.None))
             {
+                if (System.Environment.OSVersion.Platform == System.PlatformID.Win32NT)
                 File.SetAccessControl(destinationFileName,
                                       new FileSecurity(destinationFileName, AccessControlSections.Access));
                 int bytesRead;

@@ -222,6 +222,7 @@ namespace Utils.PrerequesDownload
                 using (TextWriter writer = new StreamWriter(filePath))
                 {
                     serializer.Serialize(writer, updatedList);
+                    if (System.Environment.OSVersion.Platform == System.PlatformID.Win32NT)
                     File.SetAccessControl(filePath, new FileSecurity(filePath, AccessControlSections.Access));
                 }
             }
@@ -293,6 +294,7 @@ namespace Utils.PrerequesDownload
                 using (TextWriter writer = new StreamWriter(originalfilePath))
                 {
                     serializer.Serialize(writer, originalList);
+                    if (System.Environment.OSVersion.Platform == System.PlatformID.Win32NT)
                     File.SetAccessControl(originalfilePath, new FileSecurity(originalfilePath, AccessControlSections.Access));
                     writer.Close();
                 }
