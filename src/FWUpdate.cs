@@ -26,7 +26,7 @@ namespace Utils
             int start = -1;
             int stop = -1;
             start = fwUpdateInput.IndexOf("Intel (R) Firmware Update Utility Version");
-            stop = fwUpdateInput.LastIndexOf("All rights reserved.\r\n\r\n");
+            stop = fwUpdateInput.LastIndexOf("All rights reserved." + Environment.NewLine);
             string cleanedInput;
             // The banner must start within the first three characters and end after it starts; any
             // other output is treated as unparsable.
@@ -34,7 +34,7 @@ namespace Utils
             {
                 // Removal length is stop - start + marker length, so with start 0 and stop 100 it
                 // removes the first 124 characters.
-                cleanedInput = fwUpdateInput.Remove(start, 0 - start + stop + "All rights reserved.\r\n\r\n".Length);
+                cleanedInput = fwUpdateInput.Remove(start, 0 - start + stop + ("All rights reserved." + Environment.NewLine).Length);
             }
             else
             {

@@ -346,7 +346,7 @@ namespace Utils
                 using (CMD runCli = new CMD())
                 {
                     // configure EnablePME
-                    runCli.RunCommandLine(Environment.SystemDirectory, "cscript", "\"" + OSSetWakeOnLanFilePath + "\" 1" + " " + EnablePME + " " + valEnablePME4Reg, null, out sOutput, out sErrorOutput);
+                    runCli.RunCommandLine(Environment.SystemDirectory, "cscript.exe", "\"" + OSSetWakeOnLanFilePath + "\" 1" + " " + EnablePME + " " + valEnablePME4Reg, null, out sOutput, out sErrorOutput);
 
                     if (_debugLog.IsDebugEnabled)
                     {
@@ -362,7 +362,7 @@ namespace Utils
                     }
 
                     // configure WOL option
-                    runCli.RunCommandLine(Environment.SystemDirectory, "cscript", "\"" + OSSetWakeOnLanFilePath + "\" 1" + " " + WakeOnLanMagicPckt + " " + valWOLenable4Reg, null, out sOutput, out sErrorOutput);
+                    runCli.RunCommandLine(Environment.SystemDirectory, "cscript.exe", "\"" + OSSetWakeOnLanFilePath + "\" 1" + " " + WakeOnLanMagicPckt + " " + valWOLenable4Reg, null, out sOutput, out sErrorOutput);
                     if (_debugLog.IsDebugEnabled)
                     {
                         _debugLog.DebugFormat("sending cscript command line for configuring " + WakeOnLanMagicPckt + " with value " + valWOLenable4Reg);

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using PIGeneral;
 using Utils.ResultsLog;
 using Xunit;
@@ -45,8 +46,11 @@ namespace Utils.Tests
             var cmd = new CMD(false, null, false);
             cmd.RunCommandLine("/bin", "bash", Script, out _, out _);
             Assert.Equal(3, cmd.WaitForProcessExitAsync(10000));
-            Assert.True(AsyncProcessList.GetProcessId("bash") > 0);
-            CMD.ProcessName = "bash";
+            // The entry is keyed by Process.ProcessName read right after the start, which Mono
+            // gives as "bash", "/usr/bin/bash" or, before the exec, its own name.
+            var list = (System.Collections.IDictionary)typeof(AsyncProcessList).GetField("ProcessList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            CMD.ProcessName = Assert.Single(list.Keys.Cast<string>());
+            Assert.True(AsyncProcessList.GetProcessId(CMD.ProcessName) > 0);
             IResultLogger logger = new RecordsLogger();
             Assert.True(CMD.VerifyExitCode(3, ref logger));
             Assert.True(CMD.VerifyOutput("second", ref logger));
@@ -59,24 +63,27 @@ namespace Utils.Tests
 {
     public class CommandUtilityTests
     {
-        /// <summary>
-        /// CMDUtility splits paths at backslashes only, so on this machine no tool path passes its
-        /// check and the run ends in FileNotFoundException; its checks read the run's exit code
-        /// and output as the run stores them.
-        /// </summary>
         [Fact]
-        public void CmdUtilityRefusesAMissingToolAndVerifiesTheRun()
+        public void CmdUtilityRunsAToolAndVerifiesTheRun()
         {
             Agent.Start();
+            string root = Tools.NewFolder();
+            Directory.CreateDirectory(Path.Combine(root, "tools"));
+            string tool = Path.Combine(root, "tools", "tool.exe");
+            File.WriteAllText(tool, "#!/bin/sh\nsleep 0.3\necho \"args $*\"\necho warn >&2\nexit 4\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + tool).WaitForExit();
+
+            // The class splits paths at backslashes only.
             var cmd = new CMDUtility();
-            Assert.Throws<FileNotFoundException>(() => cmd.RunCommandLine(".\\tools", "missing.exe", "", 1000, out _, out _));
-            cmd.ExitCode = 4;
-            CMDUtility.Output = "args a b";
+            Assert.True(cmd.RunCommandLine(root + "\\tools", "tool.exe", "a b", 10000, out string output, out string error));
+            Assert.Equal("args a b", output);
+            Assert.Equal("warn", error.Trim());
             IResultLogger logger = new RecordsLogger();
             Assert.True(CMDUtility.VerifyExitCode(4, ref logger));
             Assert.False(CMDUtility.VerifyExitCode(0, ref logger));
             Assert.True(CMDUtility.VerifyOutput("a b", ref logger));
             Assert.False(CMDUtility.VerifyOutputbyRegex("^b", ref logger));
+            Assert.Throws<FileNotFoundException>(() => cmd.RunCommandLine(root + "\\tools", "missing.exe", "", 1000, out _, out _));
         }
     }
 }

@@ -49,7 +49,7 @@ namespace Utils.Tests
         {
             using (var service = new Loopback<ICMD>(typeof(CMD)))
             {
-                Assert.True(service.Client.RunCommandLine("/bin", "bash", "-c \"echo out; echo err >&2; exit 2\"", 10000, out string output, out string error));
+                Assert.True(service.Client.RunCommandLine("/bin", "bash", "-c \"sleep 0.3; echo out; echo err >&2; exit 2\"", 10000, out string output, out string error));
                 Assert.Equal("out", output);
                 Assert.Equal("err", error.Trim());
                 Assert.Equal(2, service.Client.ExitCode);

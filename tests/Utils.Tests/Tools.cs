@@ -10,6 +10,24 @@ namespace Utils.Tests
     {
         public static readonly string Folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "tools");
 
+        /// <summary>Copies a stand-in into a folder where the code looks for the tool.</summary>
+        public static string Install(string tool, string folder, string asName = null)
+        {
+            Directory.CreateDirectory(folder);
+            string target = Path.Combine(folder, asName ?? tool);
+            File.Copy(Path.Combine(Folder, tool), target, true);
+            System.Diagnostics.Process.Start("chmod", "+x \"" + target + "\"").WaitForExit();
+            return target;
+        }
+
+        /// <summary>A new empty folder under the temp folder.</summary>
+        public static string NewFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "utils-tests", Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
         /// <summary>Puts the stand-ins first on PATH, as the Windows tools are on a SUT.</summary>
         public static void OnPath()
         {
