@@ -261,7 +261,7 @@ namespace Utils.GlobalParameter
 
                 foreach (var item in loops)
                 {
-                    if (item.FirstAttribute.Value.Contains(PackageName))
+                    if (item.FirstAttribute.Value.Equals(PackageName))
                         return true;
                 }
                 return false;

@@ -140,7 +140,7 @@ namespace Utils.PlatfromDefinitions
                                 // name is whatever SKU.ToString returns.
                                 var sku = currentPlatform.SKUs.FirstOrDefault(sku1 => sku1.ID.Equals(platformSize.ToString()));
 
-                                path = System.IO.Path.Combine(path, sku.ToString());
+                                path = System.IO.Path.Combine(path, sku.PackageFolder);
                                 break;
                             case PackageDirectoryFormatItems.WinBits:
                                 path = System.IO.Path.Combine(path, WinBits.ToString());
