@@ -340,10 +340,10 @@ namespace Utils
         {
             get
             {
-                // Reading gets the first free index, which by construction is never in the table,
-                // so this getter always throws KeyNotFoundException.
+                // The latest stored value sits just below the first free index; with none stored
+                // this throws KeyNotFoundException.
                 var key = FindNextKeyIndex(dataName, testBlockName);
-
+                key.Index--;
                 return _stepCommunicationTable[key];
             }
             set
