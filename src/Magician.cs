@@ -18,7 +18,7 @@ namespace Utils
         private const int BYTE_LENGHT = 6;
         private const int MAGIC_PACKET_LENGTH = 16;
         private const int MAGIC_PORT = 9;
-        private static IPAddress broadcastAddr = IPAddress.Broadcast;
+        private static IPAddress broadcastAddr = IPAddress.Parse(Configuration.AppConfig.WakeOnLanAddress);
         private static IPEndPoint endPoint = null;
         private static byte[] macAddr = null;
         private static byte[] packetPayload = null;
@@ -45,6 +45,7 @@ namespace Utils
             {
                 try
                 {
+                    soccket.EnableBroadcast = true;
                     soccket.Connect(endPoint);
                     bytes = soccket.Send(packetPayload, 0, packetPayload.Length, SocketFlags.None);
                     _logger.DebugFormat(String.Format("Magic Packet Length ={0}, Bytes Send = {1}", packetPayload.Length,bytes));

@@ -179,6 +179,17 @@ namespace Utils.Configuration
             }
         }
 
+        /// <summary>
+        /// Where Magician sends the wake-on-LAN packet: the limited broadcast unless set.
+        /// </summary>
+        public static string WakeOnLanAddress
+        {
+            get
+            {
+                return ConfigurationManager.AppSettings["WakeOnLanAddress"] ?? "255.255.255.255";
+            }
+        }
+
         public static string SystemScopeOutputFileName
         {
             get
