@@ -33,6 +33,12 @@ namespace Utils
                 // Resolves the entry under the destination first. Entries whose names climb out of
                 // it with ".." or a rooted path are rejected before anything is written.
                 var path = GetPathInsideDirectory(destinationPath, file.FullName);
+                // A folder entry ("sub/") has no name of its own and is a folder.
+                if (file.Name.Length == 0)
+                {
+                    Directory.CreateDirectory(path);
+                    return;
+                }
                 // Entries may sit in subfolders that do not yet exist, so the parent folder is
                 // created before the file is written.
                 Directory.CreateDirectory(Path.GetDirectoryName(path));

@@ -180,6 +180,17 @@ namespace Utils.Configuration
         }
 
         /// <summary>
+        /// The page whose answer tells PrerequisiteInstallManager that the internet is reachable.
+        /// </summary>
+        public static string InternetConnectionCheckUrl
+        {
+            get
+            {
+                return ConfigurationManager.AppSettings["InternetConnectionCheckUrl"] ?? "http://clients3.google.com/generate_204";
+            }
+        }
+
+        /// <summary>
         /// Where Magician sends the wake-on-LAN packet: the limited broadcast unless set.
         /// </summary>
         public static string WakeOnLanAddress

@@ -196,7 +196,7 @@ namespace Utils.PrerequesDownload
             {
                 using (WebClient web = new WebClient())
                 {
-                    using (var stream = web.OpenRead("http://clients3.google.com/generate_204"))
+                    using (var stream = web.OpenRead(AppConfig.InternetConnectionCheckUrl))
                     {
                         return true;
                     }
@@ -259,8 +259,13 @@ namespace Utils.PrerequesDownload
         /// <returns></returns>
         public static bool CheckInstalled(string c_name)
         {
-            return false;
+            // An installed program has an uninstall entry under its display name.
+            return !string.IsNullOrEmpty(c_name) && new[] { UninstallKey, UninstallKey32 }
+                .Any(key => RegistryUtils.FindRegistryKeyByRecognizedValueMultiple(key, "DisplayName", c_name).Length > 0);
         }
+
+        private const string UninstallKey = @"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall";
+        private const string UninstallKey32 = @"HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Microsoft\Windows\CurrentVersion\Uninstall";
 
         /// <summary>
         /// Method Returns orginal Download Paths to xml file
