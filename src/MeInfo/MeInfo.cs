@@ -854,6 +854,10 @@ namespace Utils.MeInfo
 
         public void UpdatePlatformVersion(PlatformVersion platformVersion)
         {
+            // The MEInfo tool is looked up by the platform whose APSPlatformId is this version.
+            var platform = SupportedPlatformsConfigurations.Instance.SupportedPlatforms.FirstOrDefault(s => s.APSPlatformVersion.Equals(platformVersion.ToString()));
+            if (platform != null)
+                _platfromID = platform.ID;
         }
 
         public void SetLinkPolicyAvailableInS0(ConnectionInfoEX conn)

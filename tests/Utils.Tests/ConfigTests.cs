@@ -157,10 +157,10 @@ namespace Utils.Tests
         {
             PowerSetting named = PowerSettings.Instance.GetPlatfromSettings("ME11");
             Assert.Equal(PowerSettingsReadMethod.PCIConfiguration, named.ReadMethod);
-            Assert.Equal("31", named.Device);
+            Assert.Equal("1F", named.Device);
             PowerSetting fallback = PowerSettings.Instance.GetPlatfromSettings("Other");
             Assert.Equal(PowerSettingsReadMethod.MMIO, fallback.ReadMethod);
-            Assert.Equal("32", fallback.StateParameters.Single(p => p.name == StateParametersType.S3Offset).value);
+            Assert.Equal("20", fallback.StateParameters.Single(p => p.name == StateParametersType.S3Offset).value);
 
             Assert.Equal("This device is disabled.", PlatformDevicesStatusCode.Instance.StatusCodes.Single(c => c.Code == 22).Description);
         }

@@ -1,10 +1,39 @@
+using System;
+using System.IO;
+using System.Linq;
+using APSCommon.General;
+using HLAPI.Wireless;
+using Intel.Manageability;
+using Intel.Manageability.PowerPackages;
+using Microsoft.Win32;
 using NALWIN;
+using PetsPowerDataStructure;
+using PowerDataStructure;
+using vProSystemAccessLib;
+using vProSystemAccessLib.AMTHIMessages;
+using vProSystemAccessLib.FWUMessages;
 using Xunit;
 
 namespace Utils.Tests
 {
     public class FirmwareTests
     {
+        static string Base => AppDomain.CurrentDomain.BaseDirectory;
+
+        public FirmwareTests()
+        {
+            Agent.Start();
+        }
+
+        /// <summary>Lays a firmware tool's stand-in where the platform definitions point, with the facts it reports.</summary>
+        static string InstallTool(string folder, string name, string stateFile, string state)
+        {
+            string path = Path.Combine(Base, "Extensions", "Bin", folder);
+            Tools.Install(name == "TXEInfo64.exe" ? "MEInfoWin64.exe" : name, path, name);
+            File.WriteAllText(Path.Combine(path, stateFile), state);
+            return path;
+        }
+
         [Fact]
         public void NalwinWrapperOpensAndReleasesTheDriver()
         {
@@ -17,13 +46,206 @@ namespace Utils.Tests
             Initialization.DriverLoaded = false;
             try
             {
-                var ex = Assert.Throws<System.Exception>(() => NalwinWrapper.Initialize());
+                var ex = Assert.Throws<Exception>(() => NalwinWrapper.Initialize());
                 Assert.Contains("not loaded", ex.Message);
             }
             finally
             {
                 Initialization.DriverLoaded = true;
             }
+        }
+
+        const string MeFacts =
+            "FW Version: 11.8.50.3399\n" +
+            "MEBx Version: 11.0.0.0010\n" +
+            "Wireless Driver Version: 20.10.1.1\n" +
+            "FW Capabilities: 268435456\n" +
+            "SPI Flash ID #1: EF4018\n" +
+            "SPI Flash ID #2: Unknown\n" +
+            "NFC FW Version: 2.1\n" +
+            "NFC Loader Version: 1.4\n" +
+            "NFC Radio Type: NPC100\n" +
+            "Wireless Micro-code Mismatch: No\n" +
+            "WLAN uCode Config ID Installed    0x12\n" +
+            "WLAN uCode Config ID Required     0x13\n" +
+            "Wireless LAN in Firmware          Intel(R) Dual Band Wireless-AC 8260\n" +
+            "Wireless LAN Hardware             Intel(R) Dual Band Wireless-AC 8260\n";
+
+        [Fact]
+        public void MeInfoReadsItsFieldsFromTheTool()
+        {
+            InstallTool("MEInfo", "MEInfoWin64.exe", "fwinfo.state", MeFacts);
+            var me = new MeInfo.MeInfo();
+            me.UpdatePlatformVersion(PlatformVersion.ME_11);
+            me.UpdateOsBits("64-bit");
+            me.UpdatePlatformSize(PlatformSize.Size1_5Mb);
+            Assert.Equal("11.8.50.3399", me.FirmwareVersion);
+            Assert.Equal("11.0.0.0010", me.BiosExtensionVersion);
+            Assert.Equal("20.10.1.1", me.WLANVersion);
+            Assert.Equal(268435456u, me.Sku);
+            Assert.Equal(new uint[] { 0xEF4018 }, me.JEDECList);
+            Assert.Equal(new[] { "2.1", "1.4", "NPC100" }, new[] { me.NfcFwVersion, me.NfcLoaderVersion, me.NfcRadioType });
+            Assert.Equal(new[] { "No", "0x12", "0x13", "Intel(R) Dual Band Wireless-AC 8260", "Intel(R) Dual Band Wireless-AC 8260" },
+                new[] { me.WirelessMicroCodeMismatch, me.WirelessMCodeConfigIDInstalled, me.WirelessMCodeConfigIDRequired, me.WirelessInFirmware, me.WirelessInHardware });
+            Assert.Contains("NFC Radio Type: NPC100", me.GetMEInfoLog);
+            Assert.Equal("FW Version: 11.8.50.3399", me.GetMEInfoLogWithCommand("-feat \"FW Version\"").Trim());
+            Assert.Equal("NPC100", me.GetMEInfoLabelValue("-feat", "NFC Radio Type:"));
+            Assert.Equal("N/A", me.GetMEInfoLabelValue("-feat", "Missing Field:"));
+
+            var byId = new MeInfo.MeInfo("9.0");
+            byId.UpdatePlatformID("ME11");
+            Assert.Equal("11.8.50.3399", byId.FirmwareVersion);
+            var byVersion = new MeInfo.MeInfo();
+            byVersion.UpdateFirmwareVersion(new Version(11, 5));
+            Assert.Equal("11.8.50.3399", byVersion.FirmwareVersion);
+            // With no platform for its version there is no tool to run.
+            Assert.Throws<FileNotFoundException>(() => new MeInfo.MeInfo().FirmwareVersion);
+        }
+
+        [Fact]
+        public void MeInfoAsksTheMeAndReadsItsRegisters()
+        {
+            var me = new MeInfo.MeInfo();
+            HeciHostIF.ConfigurationInfo = new GET_CONFIGURATION_INFO_RESPONSE { ProvisioningState = 2, CurrentControlMode = 3 };
+            HeciHostIF.ControlMode = new GET_CONTROL_MODE_RESPONSE { ControlMode = 2 };
+            HeciHostIF.InfoMsgReply = new FWU_GET_INFO_MSG_REPLY { MajorVersion = 11, MinorVersion = 8 };
+            HeciHostIF.Fqdn = "sut.example.test";
+            Assert.Equal(0u, me.GetProvisioningState(out MeInfo.ProvisioningState state));
+            Assert.Equal(MeInfo.ProvisioningState.PostProvisioning, state);
+            Assert.Equal(0u, me.GetFqdn(out string fqdn));
+            Assert.Equal("sut.example.test", fqdn);
+            Assert.Equal(3u, me.GetConfigurationInfo().CurrentControlMode);
+            Assert.Equal(2u, me.GetControlMode().ControlMode);
+            Assert.Equal(8, me.GetInfoMsgReply().MinorVersion);
+            HeciHostIF.MePresent = false;
+            try
+            {
+                Assert.Equal(0u, me.GetProvisioningState(out state));
+                Assert.Equal(MeInfo.ProvisioningState.None, state);
+                Assert.Equal(1u, me.GetFqdn(out fqdn));
+                Assert.Equal("", fqdn);
+            }
+            finally
+            {
+                HeciHostIF.MePresent = true;
+            }
+
+            uint[] registers = { 0x90000245, 0x86110126, 0x00000020, 0x00004000, 0x00000000, 0x00000000 };
+            uint[] offsets = { 0x40, 0x48, 0x60, 0x64, 0x68, 0x6C };
+            for (int i = 0; i < offsets.Length; i++) PciConfigSpace.Write(0, 0x16, 0, offsets[i] / 4, registers[i]);
+            Assert.Equal("FWSTS1: 0x90000245\nFWSTS2: 0x86110126\nFWSTS3: 0x00000020\nFWSTS4: 0x00004000\nFWSTS5: 0x00000000\nFWSTS6: 0x00000000\n", me.FirmwareStatus);
+
+            KernelMemorySpace.WritePhysicalMemory(0xFED30010, BitConverter.GetBytes(0x00000004u));
+            Assert.True(me.GetStateAfterG3(0xFED30000, 0x10, 2));
+            Assert.False(me.GetValueFromMemory(0xFED30000, 0x10, 1));
+            Assert.Throws<OverflowException>(() => me.GetValueFromMemory(0xFFFFFFF0, 0x20, 0));
+        }
+
+        [Fact]
+        public void PowerSettingsComeFromTheRegistersTheFileNames()
+        {
+            var me = new MeInfo.MeInfo();
+            // ME11 reads PCI: the base at 0:1F.2 offset 0x48, then S3/S4/S5 dwords at 0x20/0x24/0x28.
+            PciConfigSpace.Write(0, 0x1F, 2, 0x48 / 4, 0xFE100005);
+            KernelMemorySpace.WritePhysicalMemory(0xFE100020, BitConverter.GetBytes(0u));
+            KernelMemorySpace.WritePhysicalMemory(0xFE100024, BitConverter.GetBytes(2u));
+            KernelMemorySpace.WritePhysicalMemory(0xFE100028, BitConverter.GetBytes(2u));
+            Assert.Equal(LowPowerPolicy.S5S4, me.GetPowerSettingsConfiguration(out PowerSource source, "ME11", PlatformType.Desktop));
+            Assert.Equal(PowerSource.AC, source);
+
+            // Any other platform takes the MMIO entry at 0xFE000000; DC bits alone on a notebook.
+            KernelMemorySpace.WritePhysicalMemory(0xFE000020, BitConverter.GetBytes(1u));
+            KernelMemorySpace.WritePhysicalMemory(0xFE000024, BitConverter.GetBytes(1u));
+            KernelMemorySpace.WritePhysicalMemory(0xFE000028, BitConverter.GetBytes(1u));
+            Assert.Equal(LowPowerPolicy.S5S4S3, me.GetPowerSettingsConfiguration(out source, "Other", PlatformType.Notebook));
+            Assert.Equal(PowerSource.DC, source);
+            Assert.Equal(LowPowerPolicy.Disabled, me.GetPowerSettingsConfiguration(out source, "Other", PlatformType.Tablet));
+        }
+
+        [Fact]
+        public void MeInfoTalksToTheAmtFirmware()
+        {
+            var me = new MeInfo.MeInfo();
+            AMTInstanceFactory.Machines["sut.example.test"] = new AMTMachine
+            {
+                UserName = "admin",
+                Password = "secret",
+                LinkPolicy = (WiFiLinkPolicy)3,
+                PowerPackage = new LegacyPowerPackageDetails { PowerPackage = new SupportedSetPowerPackage("On in S0"), InactivityTimeout = 20 },
+            };
+            var conn = new ConnectionInfoEX("sut.example.test", "admin", "secret", false, string.Empty, ConnectionInfoEX.AuthMethod.Any);
+            me.SetLinkPolicyAvailableInS0(conn);
+            Assert.Equal((WiFiLinkPolicy)32768, AMTInstanceFactory.Machines["sut.example.test"].LinkPolicy);
+            Assert.Throws<UnauthorizedAccessException>(() => me.SetLinkPolicyAvailableInS0(new ConnectionInfoEX("sut.example.test", "admin", "wrong", false, string.Empty, ConnectionInfoEX.AuthMethod.Any)));
+            // GetMeTimeout and SetMeTimeout first ask for the LMS Windows service.
+            Assert.ThrowsAny<Exception>(() => me.GetMeTimeout("admin", "secret", "sut.example.test"));
+        }
+
+        [Fact]
+        public void MeInfoReadsTheAgentAndItsServices()
+        {
+            var me = new MeInfo.MeInfo();
+            string service = Path.Combine(Tools.NewFolder(), "LMS.exe");
+            File.Copy(typeof(CMD).Assembly.Location, service);
+            Registry.SetValue(@"HKEY_LOCAL_MACHINE\System\CurrentControlSet\Services\LMS", "ImagePath", "\"" + service + "\"");
+            Registry.SetValue(@"HKEY_LOCAL_MACHINE\System\CurrentControlSet\Services\UNS", "ImagePath", service);
+            Assert.Equal("1.0.0.0", me.LmsVersion);
+            Assert.Equal("1.0.0.0", me.UnsVersion);
+            Registry.LocalMachine.DeleteSubKeyTree(@"System\CurrentControlSet\Services\UNS");
+            Assert.Equal(string.Empty, me.UnsVersion);
+            Assert.Equal("1.0.0.0", me.AgentVersion);
+            Assert.Equal(Base, me.AgentPath);
+
+            string tool = Path.Combine(Base, "Extensions", "HostConfiguration");
+            Tools.Install("PETSEnableWrapper.cmd", tool);
+            me.RunSutConfigurationTool("admin", "secret");
+            Assert.Equal("enabled for admin", File.ReadAllText(Path.Combine(tool, "hostconfig.state")).Trim());
+        }
+
+        [Fact]
+        public void FirmwareImagesGoThroughFWUpdate()
+        {
+            string tool = InstallTool(Path.Combine("FWUpdate", "8.x"), "FWUpdLcl.exe", "fwupdate.state", "8.1.40.1416\n");
+            string folder = Tools.NewFolder();
+            string image = Path.Combine(folder, "new image.bin");
+            File.WriteAllText(image, "FW Version: 8.1.65.1586\n");
+
+            var update = new FWUpdate(new Version(8, 1));
+            Assert.Equal("8.1.40.1416", update.FWVersionFromFWUpdateTool());
+            Assert.Equal("8.1.65.1586", update.GetFWVersionOfImageFile(image));
+            Assert.Equal("8.0.0.1067", update.GetFWUpdateToolVersion());
+            var ex = Assert.Throws<Exception>(() => update.GetFWVersionOfImageFile(Path.Combine(folder, "none.bin")));
+            Assert.Contains("Error 8707", ex.Message);
+            Assert.Throws<Exception>(() => new FWUpdate(new Version(11, 0)));
+
+            var me = new MeInfo.MeInfo("8.1");
+            Assert.Equal("8.1.65.1586", me.GetFWVersionOfImageFile(image));
+            me.FWUpdate(image);
+            Assert.Equal("8.1.65.1586", update.FWVersionFromFWUpdateTool());
+            var txe = new TxeInfo.TxeInfo();
+            txe.UpdateFirmwareVersion(new Version(8, 0));
+            string saved = Path.Combine(folder, "saved.bin");
+            txe.SaveCurrentImageToFile(saved);
+            Assert.Equal("8.1.65.1586", txe.GetFWVersionOfImageFile(saved));
+            txe.FWUpdate(image);
+            Assert.Throws<Exception>(() => txe.FWUpdate(Path.Combine(folder, "none.bin")));
+            Assert.Equal("8.1.65.1586\n", File.ReadAllText(Path.Combine(tool, "fwupdate.state")));
+        }
+
+        [Fact]
+        public void TxeInfoReadsItsFieldsFromTheTool()
+        {
+            InstallTool("TXEInfo", "TXEInfo64.exe", "fwinfo.state",
+                "FW Version: 3.1.50.2222\nNFC FW Version: 2.2\nSOC Version: B1\nFW Capabilities: 1024\nFW Status Register1: 0x1E000255\nFW Status Register2: 0x00000000\n");
+            var txe = new TxeInfo.TxeInfo();
+            Assert.Equal("", txe.FirmwareStatus);
+            txe.UpdatePlatformVersion(PlatformVersion.ME_11);
+            txe.UpdateOsBits("64");
+            Assert.Equal("3.1.50.2222", txe.FirmwareVersion);
+            Assert.Equal("2.2", txe.NfcFwVersion);
+            Assert.Equal("B1", txe.BiosExtensionVersion);
+            Assert.Equal(1024u, txe.Sku);
+            Assert.Equal("FWSTS1: 0x1E000255\nFWSTS2: 0x00000000\n", txe.FirmwareStatus);
         }
     }
 }
