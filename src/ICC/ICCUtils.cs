@@ -289,7 +289,7 @@ namespace Utils.ICC
                         ProfileInfo info = new ProfileInfo();
                         // Splits on whitespace, so a profile name that contains spaces keeps only
                         // its first word.
-                        info.ProfileName = tmp.Split()[1].Trim();
+                        info.ProfileName = tmp.Split(BCLK_String_Split)[1].Trim().Split()[0];
                         // The older tool prints the profile base on the line after the name; the
                         // newer prints both on one line, "Name: x ... : base".
                         if (version <= 12)
@@ -456,7 +456,7 @@ namespace Utils.ICC
                 {
                     // The result from the tool contains icc_boot_status_report :    0x0000b006 (Change Successful) we just want the 
                     //0x0000b006
-                    reportBootStatus = tmp.Split(BCLK_String_Split)[1].Trim();
+                    reportBootStatus = tmp.Split(BCLK_String_Split)[1].Trim().Split(new char[] { ' ', '\t' })[0];
                     break;
                 }
             }

@@ -249,3 +249,108 @@ namespace Utils.Tests
         }
     }
 }
+
+namespace Utils.Tests
+{
+    public class IccTests
+    {
+        const string Answers = @"[gc bclk current]
+freqchangeallowed : 1
+changeallowed : 0
+min frequency = 24000000 Hz
+ssc percent = 3
+max ssc percent = 5
+[gp]
+number_of_icc_profiles = 2
+failsafe_boot_profile_index = 0
+icc_profile_is_selected_by : Yes
+current_boot_profile_index = 1
+Name = Default
+Profile base = 0x1000
+Name = Overclock
+Profile base = 0x2000
+[gcdr]
+clock_id = 0 BCLK
+clock_usage = CPU
+frequency_min = 90000000 Hz
+frequency_max = 110000000 Hz
+spread_min = 0
+spread_max = 5
+step = 1000
+flags = 0
+reserved0 = 0
+reserved1 = 0
+[gl]
+FW Lock State : 3 (Locked)
+[gr curregs]
+flags = 0x0
+record_length = 2
+0x9A2C = 0x00040000
+0x9A30 = 0x00000011
+[gm]
+CRC : 0xaa996767
+Version  : 0x2
+Product : PCH-H
+Stepping : 0xD1
+Length : 0x30
+0x0000 : 00 01 02 03 04 05 06 07 08 09 0a 0b 0c 0d 0e 0f
+0x0010 : 10 11 12 13 14 15 16 17 18 19 1a 1b 1c 1d 1e 1f
+0x0020 : 20 21 22 23 24 25 26 27 28 29 2a 2b 2c 2d 2e 2f
+[gcc]
+icc_boot_status_report = 0x0000b006 (Change Successful)
+";
+
+        [Fact]
+        public void IccSettingsComeFromTheClockControlTool()
+        {
+            Agent.Start();
+            string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Extensions", "Bin", "CCT");
+            Tools.Install("cctwin.exe", Path.Combine(folder, "11.5"));
+            File.WriteAllText(Path.Combine(folder, "cct.state"), Answers);
+            Tools.LinkWindowsRelativeFolder(".\\Extensions\\Bin\\CCT\\11.5", Path.Combine(folder, "11.5"));
+            PchSpiFlash.PlatformVersion = PlatformVersion.ME_11;
+            var icc = new ICC.ICCUtils();
+
+            ICC.BCLKSettings bclk = icc.GetBCLKPLLSettings(out bool ran, out string output);
+            Assert.True(ran);
+            Assert.Equal(new[] { 1, 0, 24000000, 3 }, new[] { bclk.FreqChangeAllowed, bclk.ChangeAllowed, bclk.Min_BCLKFrequency, bclk.BCLK_SSC_Percent });
+            icc.SetBCLKPLLSettings(out bool set, out output);
+            Assert.True(set);
+            Assert.EndsWith("[last set]\nfrequency = 99000000 Hz, ssc = 0%, perm\n", File.ReadAllText(Path.Combine(folder, "cct.state")));
+
+            ICC.GetProfileResult profiles = icc.GetProfile();
+            Assert.Equal(2, profiles.number_of_icc_profiles);
+            Assert.Equal("runtime profile selection allowed", profiles.icc_profile_is_selected_by);
+            Assert.Equal(new[] { "Default", "Overclock" }, profiles.AvailableProfiles.Select(p => p.ProfileName));
+            Assert.Equal("0x2000", profiles.SelectedProfile.ProfileBase);
+
+            ICC.ClockRange clock = Assert.Single(icc.GetClockRangeDefinition(out string passed));
+            Assert.Equal("Passed", passed);
+            Assert.Equal(new object[] { 0, "BCLK", "CPU", 90000000d, 110000000d }, new object[] { clock.Id, clock.Name, clock.clock_usage, clock.frequency_min, clock.frequency_max });
+            Assert.Equal(3, icc.GetFWLockState(out output));
+            Assert.Equal("0x0000b006", icc.GetBootStatusReport(out ran));
+
+            ICC.ChipsetInitSettings chipset = icc.ParseChipsetInitSettingsData(icc.GetChipsetInitSettings(out ran));
+            Assert.Equal(new object[] { 0xaa996767u, 2u, "PCH-H", 0xD1u, 48d }, new object[] { chipset.CRC, chipset.Version, chipset.Product, chipset.Stepping, chipset.Length });
+            Assert.Equal(16, chipset.GroupTable.Count);
+            Assert.Equal("0504", chipset.GroupTable[0]);
+            Assert.Equal(new[] { "27262524", "2b2a2928", "2f2e2d2c" }, chipset.Entries);
+
+            string registers = icc.GetCurrentProfileRegisters(out ran);
+            string csv = Path.Combine(Tools.NewFolder(), "expected.csv");
+            File.WriteAllText(csv, "0x9A2C,Error,0x00000000,0xFFFBFFFF\n0x9A30,Warning,0x10,0xFF\n");
+            Tuple<bool, string> match = icc.CompareICCResultvsCSV(registers, csv);
+            Assert.True(match.Item1);
+            Assert.Equal("Warning: Register 0x9A30 current value is: 0x11, but the expected value is: 0x10", match.Item2.Trim());
+            File.WriteAllText(csv, "0x9A2C,Error,0x00000000,0xFFFFFFFF\n");
+            match = icc.CompareICCResultvsCSV(registers, csv);
+            Assert.False(match.Item1);
+            Assert.Contains("Error: Register 0x9A2C current value is: 0x40000, but the expected value is: 0x0", match.Item2);
+            Assert.Contains("Error: Register 0x9A30 current value is: 0x11, but it doesn't have expected value.", match.Item2);
+
+            File.WriteAllText(Path.Combine(folder, "cct.state"), "");
+            Assert.Equal(-1, icc.GetFWLockState(out output));
+            Assert.Contains("(FAILURE)", output);
+        }
+    }
+}

@@ -20,6 +20,17 @@ namespace Utils.Tests
             return target;
         }
 
+        /// <summary>
+        /// Mono starts a tool given by a relative Windows path (".\\A\\B/tool.exe") only from a
+        /// folder of that very name in the working folder: a link of that name to the real folder.
+        /// </summary>
+        public static void LinkWindowsRelativeFolder(string windowsName, string realFolder)
+        {
+            Environment.SetEnvironmentVariable("LINK_NAME", windowsName);
+            Environment.SetEnvironmentVariable("LINK_TARGET", realFolder);
+            System.Diagnostics.Process.Start("sh", "-c 'ln -sfn \"$LINK_TARGET\" \"$LINK_NAME\"'").WaitForExit();
+        }
+
         /// <summary>A new empty folder under the temp folder.</summary>
         public static string NewFolder()
         {
