@@ -65,7 +65,7 @@ namespace AgentExample
             }
             finally
             {
-                hosts.ForEach(h => h.Abort());
+                hosts.ForEach(h => h.Close());
             }
         }
 
