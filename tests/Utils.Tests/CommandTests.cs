@@ -71,7 +71,7 @@ namespace Utils.Tests
             Directory.CreateDirectory(Path.Combine(root, "tools"));
             string tool = Path.Combine(root, "tools", "tool.exe");
             File.WriteAllText(tool, "#!/bin/sh\nsleep 0.3\necho \"args $*\"\necho warn >&2\nexit 4\n");
-            System.Diagnostics.Process.Start("chmod", "+x " + tool).WaitForExit();
+            Tools.MakeExecutable(tool);
 
             // The class splits paths at backslashes only.
             var cmd = new CMDUtility();

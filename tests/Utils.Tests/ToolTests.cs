@@ -79,7 +79,7 @@ namespace Utils.Tests
             File.WriteAllText(Path.Combine(folder, "systemscope.state"), "OsInfo: Test OS 1.0\nMEInfo: FW 11.8.50\n");
             string service = Path.Combine(folder, "SystemScopeHostService");
             File.Copy("/bin/sleep", service);
-            System.Diagnostics.Process.Start("chmod", "+x " + service).WaitForExit();
+            Tools.MakeExecutable(service);
             using (var running = System.Diagnostics.Process.Start(service, "30"))
             {
                 try

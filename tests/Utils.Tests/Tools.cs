@@ -16,8 +16,13 @@ namespace Utils.Tests
             Directory.CreateDirectory(folder);
             string target = Path.Combine(folder, asName ?? tool);
             File.Copy(Path.Combine(Folder, tool), target, true);
-            System.Diagnostics.Process.Start("chmod", "+x \"" + target + "\"").WaitForExit();
+            MakeExecutable(target);
             return target;
+        }
+
+        public static void MakeExecutable(string file)
+        {
+            System.Diagnostics.Process.Start("chmod", "+x \"" + file + "\"").WaitForExit();
         }
 
         /// <summary>
