@@ -154,16 +154,16 @@ namespace Utils
         {
             get
             {
-                // Each read appends every internal entry again, so reading Logs twice duplicates
-                // records in the returned list.
-                if (internallogs.Count != 0)
+                // Each read appends only the entries that came since the last read.
+                if (internallogs.Count > _logs.Count)
                 {
-                    // The first entry is compared with the last entry from a previous read (or
-                    // instance), and later entries with their predecessor.
-                    _logs.Add(new LoggerRecord(internallogs[0].ActionTimestamp, internallogs[0].ResultTimestamp, "APS Trace",
-                        internallogs[0].GetAPSTrace()));
+                    // The first entry is compared with the last entry of a previous instance, and
+                    // later entries with their predecessor.
+                    if (_logs.Count == 0)
+                        _logs.Add(new LoggerRecord(internallogs[0].ActionTimestamp, internallogs[0].ResultTimestamp, "APS Trace",
+                            internallogs[0].GetAPSTrace()));
 
-                    for (int i = 1; i < internallogs.Count; i++)
+                    for (int i = _logs.Count; i < internallogs.Count; i++)
                     {
                         _logs.Add(new LoggerRecord(internallogs[i].ActionTimestamp, internallogs[i].ResultTimestamp,
                             "APS Trace",

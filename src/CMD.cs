@@ -458,7 +458,9 @@ namespace Utils
             proc.Start();
             if (!proc.HasExited)
             {
-                ProcessName = proc.ProcessName;
+                // A process that ends meanwhile has no name to take.
+                try { ProcessName = proc.ProcessName; }
+                catch (InvalidOperationException) { }
             }
 
             if (_pressToContinue) proc.StandardInput.WriteLine("/n");
@@ -487,7 +489,8 @@ namespace Utils
             if (!proc.HasExited)
             {
                 proc.Kill();
-                proc.WaitForExit();
+                // Bounded: children of the killed tool may keep its output open.
+                proc.WaitForExit(1000);
             }
             ExitCode = proc.ExitCode;
             if (!returnfromwaitforexit)

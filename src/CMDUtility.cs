@@ -473,7 +473,10 @@ namespace Utils
             // ProcessName throws once the process has exited, so a very short-lived process leaves
             // the previous name in place.
             if (!proc.HasExited)
-                _processname = proc.ProcessName;
+            {
+                try { _processname = proc.ProcessName; }
+                catch (InvalidOperationException) { }
+            }
             if (_pressToContinue)
                 proc.StandardInput.WriteLine("/n");
 
@@ -504,7 +507,8 @@ namespace Utils
             if (!proc.HasExited)
             {
                 proc.Kill();
-                proc.WaitForExit();
+                // Bounded: children of the killed tool may keep its output open.
+                proc.WaitForExit(1000);
             }
 
             ExitCode = proc.ExitCode;

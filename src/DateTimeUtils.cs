@@ -26,7 +26,7 @@ namespace Utils
         }
         public static CimDateTime DateTimeToCimDateTime(DateTime dt)
         {
-            CimDateTime sTime = new CIMDateTimeAbsolute(String.Format("{0}-{1}-{2}T{3}:{4}:{5}Z", dt.Year, dt.Month, dt.Day, dt.Hour, dt.Minute, (dt.Millisecond * 1000)));
+            CimDateTime sTime = new CIMDateTimeAbsolute(String.Format("{0}-{1}-{2}T{3}:{4}:{5}.{6:D6}Z", dt.Year, dt.Month, dt.Day, dt.Hour, dt.Minute, dt.Second, (dt.Millisecond * 1000)));
             return sTime;
         }
 
@@ -40,15 +40,13 @@ namespace Utils
         public static DateTime CimDateTimeToDateTime(CimDateTime cdt)
         {
             if (cdt == null) throw new ArgumentNullException("cdt");
-            return  new DateTime(cdt.Years, cdt.Months, cdt.Days, cdt.Hours, cdt.Minutes, cdt.Microseconds / 1000);
+            return  new DateTime(cdt.Years, cdt.Months, cdt.Days, cdt.Hours, cdt.Minutes, cdt.Seconds, cdt.Microseconds / 1000);
         }
 
         public static TimeSpan CimDateTimeToTimeSpan(CimDateTime cdt)
         {
             if (cdt == null) throw new ArgumentNullException("cdt");
-            // This four-argument overload is read as days, hours, minutes, seconds, so the
-            // milliseconds value lands in the seconds slot.
-            return new TimeSpan(cdt.Days, cdt.Hours, cdt.Minutes,  cdt.Microseconds / 1000);
+            return new TimeSpan(cdt.Days, cdt.Hours, cdt.Minutes, cdt.Seconds, cdt.Microseconds / 1000);
         }
 
         /// <summary>

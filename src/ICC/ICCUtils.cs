@@ -275,7 +275,7 @@ namespace Utils.ICC
                         }
                         else
                         {
-                            result.icc_profile_is_selected_by = tmp.Split(BCLK_String_Split)[1].Trim();
+                            result.icc_profile_is_selected_by = tmp.Split(new char[] { ':' })[1].Trim();
                         }
                         _logger.DebugFormat("icc_profile_is_selected_by {0}", result.icc_profile_is_selected_by);
                     }
@@ -289,7 +289,7 @@ namespace Utils.ICC
                         ProfileInfo info = new ProfileInfo();
                         // Splits on whitespace, so a profile name that contains spaces keeps only
                         // its first word.
-                        info.ProfileName = tmp.Split(BCLK_String_Split)[1].Trim().Split()[0];
+                        info.ProfileName = tmp.Split(BCLK_String_Split)[1].Trim().Split(new char[] { ' ', '\t' })[0];
                         // The older tool prints the profile base on the line after the name; the
                         // newer prints both on one line, "Name: x ... : base".
                         if (version <= 12)

@@ -156,7 +156,7 @@ namespace Utils.PrerequesDownload
             try
             {
                 string httpLoc = "http://distfiles.gentoo.org/releases/amd64/autobuilds/";
-                Prerequisite value = listofDownloads.Where(x => x.DownloadInfo.Name == "BootableISOImage").First();
+                Prerequisite value = listofDownloads.Where(x => x.DownloadInfo.Name == "BootableISOImage").FirstOrDefault();
                 if (value != null)
                 {
                     if (string.IsNullOrEmpty(value.DownloadInfo.Url.Value) || !value.DownloadInfo.Url.Value.Contains(".iso"))

@@ -27,7 +27,7 @@ namespace Utils.RegistryHandler
             if (entryPath.Contains("HKEY_USERS"))
                 entryPath = UpdateRegistryEntryPath(entryPath);
 
-            var value = Registry.GetValue(entryPath, stringKey, false);
+            var value = Registry.GetValue(entryPath, stringKey, null);
             if (value != null)
             {
                 _debugLog.Info("GetValueFromRegistry end : success");

@@ -1,6 +1,5 @@
 #!/bin/sh
 # Stand-in for the SUT configuration tool PETSEnableWrapper.cmd: "USER PASSWORD" enables the
 # agent's host configuration for USER, recorded in hostconfig.state in the working folder.
-sleep 0.1 # a moment to start, as the tool takes (the runner reads its name meanwhile)
 [ -n "$1" ] || { echo "usage: PETSEnableWrapper.cmd USER PASSWORD" >&2; exit 1; }
 echo "enabled for $1" > hostconfig.state

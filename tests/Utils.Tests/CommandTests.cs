@@ -28,13 +28,23 @@ namespace Utils.Tests
             Assert.False(CMD.VerifyOutput("third", ref logger));
             Assert.True(CMD.VerifyOutputbyRegex("^first\\s+sec", ref logger));
             Assert.Equal(5, ((IResultReader)logger).Records.Length);
+
+            // A command that ends at once, before its name is read.
+            for (int run = 0; run < 100; run++)
+            {
+                Assert.True(new CMD().RunCommandLine("/bin", "sh", "-c \"echo hi\"", 10000, out string output, out _));
+                Assert.Equal("hi", output);
+            }
         }
 
         [Fact]
         public void CmdTimesOutAndRefusesAMissingTool()
         {
             var cmd = new CMD();
-            Assert.Throws<System.ApplicationException>(() => cmd.RunCommandLine("/bin", "sleep", "5", 300, out _, out _));
+            // The tool's child keeps the output open after the kill.
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            Assert.Throws<System.ApplicationException>(() => cmd.RunCommandLine("/bin", "sh", "-c \"sleep 8; exit 0\"", 700, out _, out _));
+            Assert.InRange(watch.ElapsedMilliseconds, 700, 3000);
             Assert.Throws<FileNotFoundException>(() => cmd.RunCommandLine("/bin", "NoSuchTool.exe", "", out _, out _));
             Assert.Throws<FileNotFoundException>(() => cmd.RunCommandLine("/no/such/folder", "tool.exe", "", out _, out _));
         }
@@ -70,13 +80,17 @@ namespace Utils.Tests
             string root = Tools.NewFolder();
             Directory.CreateDirectory(Path.Combine(root, "tools"));
             string tool = Path.Combine(root, "tools", "tool.exe");
-            File.WriteAllText(tool, "#!/bin/sh\nsleep 0.3\necho \"args $*\"\necho warn >&2\nexit 4\n");
+            File.WriteAllText(tool, "#!/bin/sh\n[ \"$1\" = slow ] && sleep 8\necho \"args $*\"\necho warn >&2\nexit 4\n");
             Tools.MakeExecutable(tool);
 
             // The class splits paths at backslashes only.
             var cmd = new CMDUtility();
-            Assert.True(cmd.RunCommandLine(root + "\\tools", "tool.exe", "a b", 10000, out string output, out string error));
-            Assert.Equal("args a b", output);
+            string output = null, error = null;
+            for (int run = 0; run < 100; run++)
+            {
+                Assert.True(cmd.RunCommandLine(root + "\\tools", "tool.exe", "a b", 10000, out output, out error));
+                Assert.Equal("args a b", output);
+            }
             Assert.Equal("warn", error.Trim());
             IResultLogger logger = new RecordsLogger();
             Assert.True(CMDUtility.VerifyExitCode(4, ref logger));
@@ -84,6 +98,9 @@ namespace Utils.Tests
             Assert.True(CMDUtility.VerifyOutput("a b", ref logger));
             Assert.False(CMDUtility.VerifyOutputbyRegex("^b", ref logger));
             Assert.Throws<FileNotFoundException>(() => cmd.RunCommandLine(root + "\\tools", "missing.exe", "", 1000, out _, out _));
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            Assert.Throws<System.ApplicationException>(() => cmd.RunCommandLine(root + "\\tools", "tool.exe", "slow", 700, out _, out _));
+            Assert.InRange(watch.ElapsedMilliseconds, 700, 3000);
         }
     }
 }

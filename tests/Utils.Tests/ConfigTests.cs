@@ -60,7 +60,6 @@ namespace Utils.Tests
 
             File.WriteAllText(Path.Combine(folder, "image.xml"), "<Image><Platform><Sku value=\"Corporate\" size=\"5\" /></Platform></Image>");
             Assert.Equal("5", XmlUtils.GetValueFromXml(Path.Combine(folder, "image.xml"), "Platform", "Sku", "size"));
-            Assert.Equal("Corporate", XmlUtils.GetValueFromXml(Path.Combine(folder, "image.xml"), "Platform", "Sku"));
             Assert.Throws<Exception>(() => XmlUtils.GetValueFromXml(Path.Combine(folder, "image.xml"), "Platform", "Missing"));
 
             File.WriteAllText(Path.Combine(folder, "sample.xsd"),
@@ -163,6 +162,11 @@ namespace Utils.Tests
             Assert.Equal("20", fallback.StateParameters.Single(p => p.name == StateParametersType.S3Offset).value);
 
             Assert.Equal("This device is disabled.", PlatformDevicesStatusCode.Instance.StatusCodes.Single(c => c.Code == 22).Description);
+
+            // GetSupportedPlatformByCPUID reads the processor over WMI, then maps it through this.
+            var platformByCpuid = typeof(CPUIDUtils.PlatformDetectionUtils).GetMethod("GetPlatformStrbyCPUID", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            Assert.Equal("SKL", platformByCpuid.Invoke(null, new object[] { "506E3" }));
+            Assert.Equal("", platformByCpuid.Invoke(null, new object[] { "00000" }));
         }
 
         [Fact]

@@ -323,6 +323,8 @@ icc_boot_status_report = 0x0000b006 (Change Successful)
             Assert.Equal("runtime profile selection allowed", profiles.icc_profile_is_selected_by);
             Assert.Equal(new[] { "Default", "Overclock" }, profiles.AvailableProfiles.Select(p => p.ProfileName));
             Assert.Equal("0x2000", profiles.SelectedProfile.ProfileBase);
+            File.WriteAllText(Path.Combine(folder, "cct.state"), Answers.Replace("selected_by : Yes", "selected_by : BIOS"));
+            Assert.Equal("BIOS", icc.GetProfile().icc_profile_is_selected_by);
 
             ICC.ClockRange clock = Assert.Single(icc.GetClockRangeDefinition(out string passed));
             Assert.Equal("Passed", passed);

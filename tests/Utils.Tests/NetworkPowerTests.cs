@@ -134,17 +134,22 @@ namespace Utils.Tests
             Thread.Sleep(400);
             driver.Source = (int)PowerSource.DC;
             Thread.Sleep(400);
+            Assert.Equal(2, logger.Logs.Count);
             driver.State = (int)SystemState.S3;
+            Thread.Sleep(400);
             driver.MeState = "M3";
             Thread.Sleep(400);
             logger.StopLogging();
 
-            Assert.Equal(new[]
+            var trace = new[]
             {
                 "System State: (S0), ME State: (M0), Power Source: (AC)",
                 "System State: (S0), ME State: (M0), Power Source: (AC->DC)",
-                "System State: (S0->S3), ME State: (M0->M3), Power Source: (DC)",
-            }, logger.Logs.Select(r => r.Result).Distinct().Where(r => !r.Contains("(S0), ME State: (M3)") && !r.Contains("(S3), ME State: (M0)")));
+                "System State: (S0->S3), ME State: (M0), Power Source: (DC)",
+                "System State: (S3), ME State: (M0->M3), Power Source: (DC)",
+            };
+            Assert.Equal(trace, logger.Logs.Select(r => r.Result));
+            Assert.Equal(trace, logger.Logs.Select(r => r.Result));
             Assert.All(logger.Logs, r => Assert.Equal("APS Trace", r.Action));
         }
 

@@ -99,14 +99,14 @@ namespace Utils.Tests
             }
         }
 
-        /// <summary>Serves one file on loopback, slowly when asked.</summary>
+        /// <summary>Serves one file on loopback, slowly when asked, on a free port unless one is given.</summary>
         sealed class FileServer : IDisposable
         {
             readonly HttpListener _listener = new HttpListener();
 
-            public FileServer(byte[] content, int delayPerChunk)
+            public FileServer(byte[] content, int delayPerChunk, int port = 0)
             {
-                var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+                var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, port);
                 probe.Start();
                 Url = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/tools.zip";
                 probe.Stop();
@@ -143,6 +143,32 @@ namespace Utils.Tests
             {
                 _listener.Close();
             }
+        }
+
+        [Fact]
+        public void DownloadListIsReadWithTheInternetThere()
+        {
+            // App.config's InternetConnectionCheckUrl is on port 9 of this machine.
+            bool errorShown = false;
+            PrerequisiteList list = null;
+            using (new FileServer(new byte[1], 0, 9))
+            {
+                UiThread.Run(() =>
+                {
+                    var timer = new System.Windows.Forms.Timer { Interval = 300 };
+                    timer.Tick += (s, e) =>
+                    {
+                        Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Error");
+                        errorShown |= box != null;
+                        box?.Controls.OfType<Button>().First().PerformClick();
+                    };
+                    timer.Start();
+                    list = PrerequisiteInstallManager.GetDownloadList();
+                    timer.Stop();
+                });
+            }
+            Assert.False(errorShown);
+            Assert.Equal("Tools.zip", list.Single().DownloadInfo.Name);
         }
 
         [Fact]

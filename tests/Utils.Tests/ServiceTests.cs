@@ -95,6 +95,8 @@ namespace Utils.Tests
                 Assert.Equal("value", service.Client.GetValueFromRegistry(key, "Name", out error));
                 Assert.Null(error);
                 Assert.Equal("7", service.Client.GetValueFromRegistry(key, "Count", out error));
+                Assert.Equal("", service.Client.GetValueFromRegistry(key, "Missing", out error));
+                Assert.StartsWith("A key with the name: Missing does not exist", error);
 
                 Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\UtilsTests\Present").Close();
                 Assert.True(service.Client.CheckIfEntryExistAtRegistry(@"SOFTWARE\UtilsTests\Present"));
