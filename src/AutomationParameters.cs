@@ -112,9 +112,9 @@ namespace Utils
                 xmlSerializer.Serialize(writer, _singleton);
 
                 if (System.Environment.OSVersion.Platform == System.PlatformID.Win32NT)
-                File.SetAccessControl(
-                    Configuration.AppConfig.AutomationParametersXML,
-                    new FileSecurity(Configuration.AppConfig.AutomationParametersXML, AccessControlSections.Access));
+                    File.SetAccessControl(
+                        Configuration.AppConfig.AutomationParametersXML,
+                        new FileSecurity(Configuration.AppConfig.AutomationParametersXML, AccessControlSections.Access));
             }
         }
 

@@ -19,7 +19,7 @@ namespace Utils
 
         /// <summary>
         /// Cuts the banner from the first "Intel (R) Firmware Update Utility Version" through the
-        /// last "All rights reserved." plus two line breaks.
+        /// last "All rights reserved." and its line break.
         /// </summary>
         private string RemoveFWUpdateHeader(string fwUpdateInput)
         {
@@ -32,8 +32,8 @@ namespace Utils
             // other output is treated as unparsable.
             if (start < 3 && stop > start)
             {
-                // Removal length is stop - start + marker length, so with start 0 and stop 100 it
-                // removes the first 124 characters.
+                // Removal length is stop - start + marker length, so everything up to the end of the
+                // marker's line goes.
                 cleanedInput = fwUpdateInput.Remove(start, 0 - start + stop + ("All rights reserved." + Environment.NewLine).Length);
             }
             else

@@ -44,8 +44,8 @@ namespace Utils
                 // point.
                 File.Copy(sourceFile, targetFile, true);
                 // Reapplies the access rules read from the copied file itself.
-                if (System.Environment.OSVersion.Platform == System.PlatformID.Win32NT)
-                File.SetAccessControl(targetFile, new FileSecurity(targetFile, AccessControlSections.Access));
+                if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                    File.SetAccessControl(targetFile, new FileSecurity(targetFile, AccessControlSections.Access));
 
                 var fileExists = File.Exists(targetFile);
 

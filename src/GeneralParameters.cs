@@ -140,8 +140,8 @@ namespace Utils
             {
                 serializer.Serialize(textWriter, _singleton);
                 // Rereads the file's access rules and writes them back onto the same file.
-                if (System.Environment.OSVersion.Platform == System.PlatformID.Win32NT)
-                File.SetAccessControl(AppConfig.GeneralParametersXML, new FileSecurity(AppConfig.GeneralParametersXML, AccessControlSections.Access));
+                if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                    File.SetAccessControl(AppConfig.GeneralParametersXML, new FileSecurity(AppConfig.GeneralParametersXML, AccessControlSections.Access));
             }
         }
 

@@ -167,8 +167,8 @@ namespace Utils
                 {
                     // Runs even on failure; rewrites the file's access rules from its current ACL
                     // while the writer still holds it open.
-                    if (System.Environment.OSVersion.Platform == System.PlatformID.Win32NT)
-                    System.IO.File.SetAccessControl(filename, new System.Security.AccessControl.FileSecurity(filename, System.Security.AccessControl.AccessControlSections.Access));
+                    if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                        System.IO.File.SetAccessControl(filename, new System.Security.AccessControl.FileSecurity(filename, System.Security.AccessControl.AccessControlSections.Access));
                     writer.Close();
                 }
             }

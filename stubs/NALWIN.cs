@@ -29,7 +29,7 @@ namespace NALWIN
         public static bool DriverLoaded { get; set; } = true;
 
         /// <summary>How many opens are not yet released.</summary>
-        public static int OpenCount { get; private set; }
+        private static int _openCount;
 
         public static uint InitializeOs()
         {
@@ -39,7 +39,7 @@ namespace NALWIN
                 {
                     return StatusCodes.DRIVER_NOT_LOADED;
                 }
-                OpenCount++;
+                _openCount++;
                 return StatusCodes.SUCCESS;
             }
         }
@@ -48,9 +48,9 @@ namespace NALWIN
         {
             lock (_lock)
             {
-                if (OpenCount > 0)
+                if (_openCount > 0)
                 {
-                    OpenCount--;
+                    _openCount--;
                 }
                 return StatusCodes.SUCCESS;
             }

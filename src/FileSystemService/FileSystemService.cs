@@ -96,9 +96,9 @@ namespace Utils.FileSystemService
 
             using (FileStream fileStream = new FileStream(destinationFileName, FileMode.Create, FileAccess.Write, FileShare.None))
             {
-                if (System.Environment.OSVersion.Platform == System.PlatformID.Win32NT)
-                File.SetAccessControl(destinationFileName,
-                                      new FileSecurity(destinationFileName, AccessControlSections.Access));
+                if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                    File.SetAccessControl(destinationFileName,
+                                          new FileSecurity(destinationFileName, AccessControlSections.Access));
                 int bytesRead;
 
                 byte[] buffer = new byte[65000];

@@ -137,7 +137,7 @@ namespace Utils.PlatfromDefinitions
                         {
                             case PackageDirectoryFormatItems.SKU:
                                 // Expects a SKU with this ID under the platform. The directory
-                                // name is whatever SKU.ToString returns.
+                                // name is the SKU's PackageFolder.
                                 var sku = currentPlatform.SKUs.FirstOrDefault(sku1 => sku1.ID.Equals(platformSize.ToString()));
 
                                 path = System.IO.Path.Combine(path, sku.PackageFolder);

@@ -223,7 +223,7 @@ namespace Utils.PrerequesDownload
                 {
                     serializer.Serialize(writer, updatedList);
                     if (System.Environment.OSVersion.Platform == System.PlatformID.Win32NT)
-                    File.SetAccessControl(filePath, new FileSecurity(filePath, AccessControlSections.Access));
+                        File.SetAccessControl(filePath, new FileSecurity(filePath, AccessControlSections.Access));
                 }
             }
             catch(Exception e)
@@ -300,7 +300,7 @@ namespace Utils.PrerequesDownload
                 {
                     serializer.Serialize(writer, originalList);
                     if (System.Environment.OSVersion.Platform == System.PlatformID.Win32NT)
-                    File.SetAccessControl(originalfilePath, new FileSecurity(originalfilePath, AccessControlSections.Access));
+                        File.SetAccessControl(originalfilePath, new FileSecurity(originalfilePath, AccessControlSections.Access));
                     writer.Close();
                 }
             }

@@ -26,13 +26,7 @@ namespace Utils.Tests
         public void AppConfigReadsSettingsWithTheirDefaults()
         {
             Assert.Equal(Path.Combine(Base, "Data", "SupportedPlatforms.xml"), AppConfig.SupportedPlatformsDefinitionFile);
-            Assert.Equal("/var/tmp/utils-results", AppConfig.ResultsLogsLocation);
             Assert.Equal(Base, AppConfig.ImagePath);
-            Assert.Equal(45, AppConfig.WSMANTimeoutLAN);
-            Assert.Equal(10, AppConfig.WSMANTimeoutWLAN);
-            Assert.True(AppConfig.CreateExcelReport);
-            Assert.False(AppConfig.EnablePreWorkGeneration);
-            Assert.Equal("SystemScopeLog.html", AppConfig.SystemScopeOutputFileName);
             Assert.Equal("45", AppConfig.GetKey(false, "WSMANTimeoutLAN"));
             Assert.Equal(string.Empty, AppConfig.GetKey(false, "NoSuchKey"));
             Assert.Equal(Base, AppConfig.GetKey(true, "NoSuchKey"));

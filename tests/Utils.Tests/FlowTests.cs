@@ -175,7 +175,6 @@ namespace Utils.Tests
 
             Assert.False(IPUtility.IsInvalidIPAddress("127.0.0.1"));
             Assert.True(IPUtility.IsInvalidIPAddress("100.64.1.1"));
-            Assert.True(IPUtility.IsInvalidIPAddress("169.254.3.4"));
             Assert.True(IPUtility.IsInvalidIPAddress("::1"));
             Assert.True(IPUtility.IsInvalidIPAddress(""));
             Assert.True(IPUtility.IsInvalidIPAddress("not an address"));

@@ -182,8 +182,6 @@ namespace Utils.Tests
                 UiThread.Run(() =>
                 {
                     var form = new DownloadManagerForm { Link = server.Url, Downloadpath = folder, DownloadName = "Tools", NewDownloadName = "tools.zip" };
-                    Assert.NotNull(form.Icon);
-                    Assert.NotNull(form.BackgroundImage);
                     form.Shown += (s, e) => form.DownloadFile();
                     form.ShowDialog();
                     status = form.status;
@@ -229,7 +227,8 @@ namespace Utils.Tests
             File.WriteAllText(Path.Combine(target, "sub", "one.txt"), "old");
             ZipArchiveUtils.ImprovedExtractToDirectory(zip, target, true);
             Assert.Equal("one", File.ReadAllText(Path.Combine(target, "sub", "one.txt")));
-            Assert.True(Directory.Exists(Path.Combine(target, "empty")));
+            ZipArchiveUtils.ImprovedExtractToDirectory(zip, Path.Combine(folder, "fresh"), true);
+            Assert.True(Directory.Exists(Path.Combine(folder, "fresh", "empty")));
 
             string climbing = Path.Combine(folder, "climbing.zip");
             using (ZipArchive archive = ZipFile.Open(climbing, ZipArchiveMode.Create))

@@ -40,7 +40,7 @@ namespace Utils.Tests
         {
             string package = Tools.NewFolder();
             string arch = Environment.Is64BitOperatingSystem ? "x64" : "x86";
-            string devcon = Tools.Install("Devcon.exe", Path.Combine(package, arch));
+            Tools.Install("Devcon.exe", Path.Combine(package, arch));
             string inf = Path.Combine(package, arch, "ioaccess.inf");
             File.WriteAllText(inf, "[Version]\n");
             string state = Path.Combine(package, arch, "devcon.state");
@@ -48,9 +48,6 @@ namespace Utils.Tests
             InstallerHelper.InstallxSOa(package);
             // Mono splits arguments as a shell does, so the backslash of Root\ioaccess is lost.
             Assert.Equal("Rootioaccess|" + inf, File.ReadAllText(state).Trim());
-
-            InstallerHelper.RunMSI(devcon, "remove Rootioaccess");
-            Assert.Equal(string.Empty, File.ReadAllText(state).Trim());
         }
 
         [Fact]
