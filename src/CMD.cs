@@ -15,8 +15,10 @@ namespace Utils
     public class CMD : ICMD, IDisposable
     {
         static log4net.ILog _logger = log4net.LogManager.GetLogger(typeof (CMD));
-        private static StringBuilder _sbStdout;
-        private static StringBuilder _sbStderr;
+        private StringBuilder _sbStdout;
+        private StringBuilder _sbStderr;
+        // The last run's output, which the static Output and Verify methods read.
+        private static StringBuilder _lastStdout;
         private Process _proc;
         private static bool _synchronous = true;
         private static string _processname = null;
@@ -77,8 +79,8 @@ namespace Utils
         }
         public static string Output
         {
-            get { return _sbStdout.ToString(); }
-            set { _sbStdout.Append(value); }
+            get { return _lastStdout.ToString(); }
+            set { _lastStdout.Append(value); }
         }
 
         public static string ProcessName
@@ -154,6 +156,7 @@ namespace Utils
                 output = output.TrimEnd("\r\n".ToCharArray());
                 _sbStdout.Clear();
                 _sbStdout.Append(output);
+                _lastStdout = _sbStdout;
                 errorOutput = _sbStderr.ToString();
             }
         }
@@ -169,7 +172,8 @@ namespace Utils
             {
                 System.Threading.Thread.Sleep(DefaultPollingInterval);
             }
-            return ExitCode;
+            // The Exited handler that sets ExitCode may not have run yet.
+            return _proc.ExitCode;
         }
 
         public int WaitForProcessExitAsync(int timeout)
@@ -185,7 +189,7 @@ namespace Utils
                 _proc.Kill();
             }
 
-            return ExitCode;
+            return _proc.HasExited ? _proc.ExitCode : ExitCode;
         }
 
         public static bool VerifyExitCode(int expectedExitcode, ref IResultLogger logger)
@@ -367,7 +371,7 @@ namespace Utils
                 if (_outputfile != null)
                 {
                     _logger.Info("Deleting expected output file");
-                    string OutputFile = Path.Combine(GetDirectoryName(Assembly.GetEntryAssembly().Location) + path, _outputfile);
+                    string OutputFile = Path.Combine(GetDirectoryName(Assembly.GetEntryAssembly().Location), path ?? "", _outputfile);
                     if (File.Exists(OutputFile))
                     {
                         File.Delete(OutputFile);
@@ -412,15 +416,16 @@ namespace Utils
             return Path.GetDirectoryName(fileName);
         }
 
+        // The list is keyed by the started file's name: ProcessName throws once the process has exited.
         private void UpdateExitedCode(Object sender, EventArgs e)
         {
-            PIGeneral.AsyncProcessList.SetExitCode(_proc.ProcessName, _proc.ExitCode);
+            PIGeneral.AsyncProcessList.SetExitCode(Path.GetFileNameWithoutExtension(_proc.StartInfo.FileName), _proc.ExitCode);
             ExitCode = _proc.ExitCode;
         }
 
         private void UpdateOutput(Object sender, EventArgs e)
         {
-            PIGeneral.AsyncProcessList.SetOutput(_proc.ProcessName, _sbStdout.ToString());
+            PIGeneral.AsyncProcessList.SetOutput(Path.GetFileNameWithoutExtension(_proc.StartInfo.FileName), _sbStdout.ToString());
         }
 
 
@@ -428,7 +433,6 @@ namespace Utils
         {
             proc.OutputDataReceived += (sendingProcess, line) => { if (!string.IsNullOrWhiteSpace(line.Data)) { _sbStdout.AppendLine(line.Data); } };
             proc.ErrorDataReceived += (sendingProcess, line) => { if (!string.IsNullOrWhiteSpace(line.Data)) { _sbStderr.AppendLine(line.Data); } };
-            proc.EnableRaisingEvents = true;
             proc.Exited += new EventHandler(UpdateExitedCode);
 
             proc.OutputDataReceived += UpdateOutput;
@@ -439,8 +443,11 @@ namespace Utils
                 var st = proc.StandardInput;
                 st.WriteLine(_stdin);
                 st.WriteLine("/n");
+                st.Close();
             }                 
-            PIGeneral.AsyncProcessList.SetProcess(proc.ProcessName, proc.Id, proc.StartTime);
+            PIGeneral.AsyncProcessList.SetProcess(Path.GetFileNameWithoutExtension(proc.StartInfo.FileName), proc.Id, proc.StartTime);
+            // Raised only once the process is in the list, which then takes its exit code.
+            proc.EnableRaisingEvents = true;
             _logger.Info("Program will Run with asynchronous output");
             proc.BeginOutputReadLine();
             proc.BeginErrorReadLine();
@@ -469,6 +476,8 @@ namespace Utils
                 var st = proc.StandardInput;
                 st.WriteLine(_stdin);
                 st.WriteLine("/n");
+                // A program that reads to the end of its input ends only once it is closed.
+                st.Close();
             }  
             proc.BeginOutputReadLine();
             proc.BeginErrorReadLine();

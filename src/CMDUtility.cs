@@ -13,8 +13,8 @@ using System.Reflection;
 namespace Utils
 {
     /// <summary>
-    /// Most state is static and shared by every instance, so one run's output, exit code and
-    /// process name overwrite the previous run's; concurrent runs share these buffers.
+    /// Most state is static and shared by every instance, so one run's exit code and process
+    /// name overwrite the previous run's; each run captures its output in buffers of its own.
     /// </summary>
     public class CMDUtility
     {
@@ -28,8 +28,10 @@ namespace Utils
         private static int _syncExitCode = ProcessDoesntExist;
         private static bool _pressToContinue = false;
         private static string _stdin = "";
-        private static StringBuilder _sbStdout;
-        private static StringBuilder _sbStderr;
+        private StringBuilder _sbStdout;
+        private StringBuilder _sbStderr;
+        // The last run's output, which the static Output and Verify methods read.
+        private static StringBuilder _lastStdout;
         private Process _proc;
         private string _outputfile;
         private const int ProcessDoesntExist = Int32.MinValue;
@@ -50,12 +52,12 @@ namespace Utils
             get
             {
                 // Throws until a run has created the buffer.
-                return _sbStdout.ToString();
+                return _lastStdout.ToString();
             }
             set
             {
                 // Appends rather than replaces the captured output.
-                _sbStdout.Append(value);
+                _lastStdout.Append(value);
             }
         }
 
@@ -153,6 +155,7 @@ namespace Utils
                 // received.
                 _sbStdout.Clear();
                 _sbStdout.Append(output);
+                _lastStdout = _sbStdout;
                 _logger.Info("CMD Output (For Debugging purposes) : " + output);
                 errorOutput = _sbStderr.ToString();
             }
@@ -345,9 +348,8 @@ namespace Utils
                 if (_outputfile != null)
                 {
                     _logger.Info("Deleting expected output file");
-                    // Concatenated without a separator, so path must begin with a backslash or
-                    // this yields a different folder from the one the process runs in.
-                    string outputFile = Path.Combine(GetDirectoryName(Assembly.GetEntryAssembly().Location) + path, _outputfile);
+                    // The folder the process runs in.
+                    string outputFile = Path.Combine(GetDirectoryName(Assembly.GetEntryAssembly().Location), path ?? "", _outputfile);
                     if (File.Exists(outputFile))
                     {
                         File.Delete(outputFile);
@@ -403,15 +405,16 @@ namespace Utils
             }
         }
 
+        // The list is keyed by the started file's name: ProcessName throws once the process has exited.
         private void UpdateExitedCode(object sender, EventArgs e)
         {
-            PIGeneral.AsyncProcessList.SetExitCode(_proc.ProcessName, _proc.ExitCode);
+            PIGeneral.AsyncProcessList.SetExitCode(Path.GetFileNameWithoutExtension(_proc.StartInfo.FileName), _proc.ExitCode);
             ExitCode = _proc.ExitCode;
         }
 
         private void UpdateOutput(object sender, EventArgs e)
         {
-            PIGeneral.AsyncProcessList.SetOutput(_proc.ProcessName, _sbStdout.ToString());
+            PIGeneral.AsyncProcessList.SetOutput(Path.GetFileNameWithoutExtension(_proc.StartInfo.FileName), _sbStdout.ToString());
         }
 
         /// <summary>
@@ -428,7 +431,6 @@ namespace Utils
             proc.ErrorDataReceived += (sendingProcess, line) =>
             { if (!String.IsNullOrWhiteSpace(line.Data)) _sbStderr.AppendLine(line.Data); };
 
-            proc.EnableRaisingEvents = true;
             proc.Exited += new EventHandler(UpdateExitedCode);
             // Republishes the whole stdout buffer on every line, so the list holds the output so
             // far.
@@ -443,9 +445,12 @@ namespace Utils
                 var data = proc.StandardInput;
                 data.WriteLine(_stdin);
                 data.WriteLine("/n");
+                data.Close();
             }
 
-            PIGeneral.AsyncProcessList.SetProcess(proc.ProcessName, proc.Id, proc.StartTime);
+            PIGeneral.AsyncProcessList.SetProcess(Path.GetFileNameWithoutExtension(proc.StartInfo.FileName), proc.Id, proc.StartTime);
+            // Raised only once the process is in the list, which then takes its exit code.
+            proc.EnableRaisingEvents = true;
             _logger.Info("Program will Run with asynchronous output");
             proc.BeginOutputReadLine();
             proc.BeginErrorReadLine();
@@ -485,6 +490,8 @@ namespace Utils
                 var data = proc.StandardInput;
                 data.WriteLine(_stdin);
                 data.WriteLine("/n");
+                // A program that reads to the end of its input ends only once it is closed.
+                data.Close();
             }
 
 

@@ -19,8 +19,10 @@ namespace Utils
                 var unistallAwsPath = @"C:\Program Files\Intel\AWS\unins000.exe";
                 if (File.Exists(unistallAwsPath))
                 {
-                    var proc = Process.Start(unistallAwsPath, "/VERYSILENT /SUPPRESSMSGBOXES");
-                    proc.WaitForExit(60 * 1000);
+                    using (var proc = Process.Start(unistallAwsPath, "/VERYSILENT /SUPPRESSMSGBOXES"))
+                    {
+                        proc.WaitForExit(60 * 1000);
+                    }
                 } 
             }
             catch (Exception ex)

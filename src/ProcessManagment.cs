@@ -23,33 +23,40 @@ namespace Utils
 
                 foreach (Process p2 in Process.GetProcesses())
                 {
-                    // Each running process costs one WMI lookup.
-                    if (GetParentProcess(p2.Id) == pid)
+                    try
                     {
-                        killIt = true;
-                        // Reading MainModule throws for processes this one cannot open. The catch
-                        // then ends the whole loop and returns false, even after some children
-                        // were killed.
-                        if (!String.IsNullOrEmpty(p2.MainModule.FileVersionInfo.ProductName))
+                        // Each running process costs one WMI lookup.
+                        if (GetParentProcess(p2.Id) == pid)
                         {
-                            if (p2.MainModule.FileVersionInfo.ProductName.ToLower().Contains("reader") ||
-                                p2.MainModule.FileVersionInfo.ProductName.ToLower().Contains("putty") ||
-                                 p2.MainModule.FileVersionInfo.ProductName.Contains("MPSNotification") ||
-                                 p2.MainModule.FileVersionInfo.ProductName.Contains("PETSCommandLine") ||
-                                 p2.MainModule.FileVersionInfo.ProductName.Contains("Intel(R) Management Presence Server") ||
-                                 p2.MainModule.FileVersionInfo.ProductName.Contains("stunnel") ||
-                                 p2.MainModule.FileVersionInfo.ProductName.Contains("httpd") ||
-                                 p2.MainModule.FileVersionInfo.ProductName.Contains("VNCViewer")) //user may harm eam health...avoid killing these processes
+                            killIt = true;
+                            // Reading MainModule throws for processes this one cannot open.
+                            if (!String.IsNullOrEmpty(p2.MainModule.FileVersionInfo.ProductName))
                             {
-                                killIt = false;
+                                if (p2.MainModule.FileVersionInfo.ProductName.ToLower().Contains("reader") ||
+                                    p2.MainModule.FileVersionInfo.ProductName.ToLower().Contains("putty") ||
+                                     p2.MainModule.FileVersionInfo.ProductName.Contains("MPSNotification") ||
+                                     p2.MainModule.FileVersionInfo.ProductName.Contains("PETSCommandLine") ||
+                                     p2.MainModule.FileVersionInfo.ProductName.Contains("Intel(R) Management Presence Server") ||
+                                     p2.MainModule.FileVersionInfo.ProductName.Contains("stunnel") ||
+                                     p2.MainModule.FileVersionInfo.ProductName.Contains("httpd") ||
+                                     p2.MainModule.FileVersionInfo.ProductName.Contains("VNCViewer")) //user may harm eam health...avoid killing these processes
+                                {
+                                    killIt = false;
+                                }
                             }
-                        }
 
-                        if (killIt)
-                        {
-                            p2.Kill();
-                        }
+                            if (killIt)
+                            {
+                                p2.Kill();
+                            }
 
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        // A process that has exited since the listing, or that this one cannot
+                        // open, is passed over; the other children and the parent are still killed.
+                        _logger.Error(ex.ToString());
                     }
                 }
                 // The parent is killed only after its children.

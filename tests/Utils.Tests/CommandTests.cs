@@ -50,6 +50,34 @@ namespace Utils.Tests
         }
 
         [Fact]
+        public void CmdRunsKeepTheirOwnOutputInputAndFiles()
+        {
+            Agent.Start();
+            // A second run starts while the first still writes.
+            string first = null;
+            var other = new System.Threading.Thread(() => new CMD().RunCommandLine("/bin", "sh", "-c \"echo a1; sleep 0.6; echo a2\"", 10000, out first, out _));
+            other.Start();
+            System.Threading.Thread.Sleep(200);
+            Assert.True(new CMD().RunCommandLine("/bin", "sh", "-c \"echo b\"", 10000, out string second, out _));
+            other.Join();
+            Assert.Equal("b", second);
+            Assert.Equal("a1\na2", first);
+
+            // The input ends, so a program reading all of it ends too.
+            Assert.True(new CMD(true, null, "hello").RunCommandLine("/bin", "cat", "", 3000, out string echoed, out _));
+            Assert.Equal("hello\n/n", echoed);
+
+            // A stale output file in the tool's folder, given relative to the program, is deleted.
+            string folder = Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location), "cmdout");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "tool.sh"), "#!/bin/sh\nexit 0\n");
+            Tools.MakeExecutable(Path.Combine(folder, "tool.sh"));
+            File.WriteAllText(Path.Combine(folder, "stale.txt"), "old");
+            Assert.True(new CMD(true, "stale.txt", false).RunCommandLine("cmdout", "tool.sh", "", 3000, out _, out _));
+            Assert.False(File.Exists(Path.Combine(folder, "stale.txt")));
+        }
+
+        [Fact]
         public void CmdRunsAsynchronouslyIntoTheProcessList()
         {
             AsyncProcessList.CleanProcessList();
@@ -64,6 +92,16 @@ namespace Utils.Tests
             IResultLogger logger = new RecordsLogger();
             Assert.True(CMD.VerifyExitCode(3, ref logger));
             Assert.True(CMD.VerifyOutput("second", ref logger));
+
+            // A command that ends at once, before its name could be read.
+            for (int run = 0; run < 20; run++)
+            {
+                var quick = new CMD(false, null, false);
+                quick.RunCommandLine("/bin", "sh", "-c \"exit 5\"", out _, out _);
+                Assert.Equal(5, quick.WaitForProcessExitAsync(10000));
+                int code = 0;
+                Assert.True(System.Threading.SpinWait.SpinUntil(() => AsyncProcessList.GetProcessExitCode("sh", ref code) && code == 5, 5000));
+            }
             CMD.Synchronous = true;
         }
     }
@@ -80,7 +118,7 @@ namespace Utils.Tests
             string root = Tools.NewFolder();
             Directory.CreateDirectory(Path.Combine(root, "tools"));
             string tool = Path.Combine(root, "tools", "tool.exe");
-            File.WriteAllText(tool, "#!/bin/sh\n[ \"$1\" = slow ] && sleep 8\necho \"args $*\"\necho warn >&2\nexit 4\n");
+            File.WriteAllText(tool, "#!/bin/sh\n[ \"$1\" = slow ] && sleep 8\n[ \"$1\" = stdin ] && cat\necho \"args $*\"\necho warn >&2\nexit 4\n");
             Tools.MakeExecutable(tool);
 
             // The class splits paths at backslashes only.
@@ -101,6 +139,27 @@ namespace Utils.Tests
             var watch = System.Diagnostics.Stopwatch.StartNew();
             Assert.Throws<System.ApplicationException>(() => cmd.RunCommandLine(root + "\\tools", "tool.exe", "slow", 700, out _, out _));
             Assert.InRange(watch.ElapsedMilliseconds, 700, 3000);
+
+            Assert.True(new CMDUtility(true, null, "hello").RunCommandLine(root + "\\tools", "tool.exe", "stdin", 3000, out output, out _));
+            Assert.Equal("hello\n/n\nargs stdin", output);
+
+            // Asynchronous runs of a tool that ends at once, each keyed by the tool's name.
+            for (int run = 0; run < 20; run++)
+            {
+                new CMDUtility(false, null, false).RunCommandLine(root + "\\tools", "tool.exe", "", 10000, out _, out _);
+                int code = 0;
+                Assert.True(System.Threading.SpinWait.SpinUntil(() => AsyncProcessList.GetProcessExitCode("tool", ref code) && code == 4, 5000));
+            }
+            CMDUtility.Synchronous = true;
+        }
+
+        [Fact]
+        public void KillProcessGoesOnPastProcessesItCannotLookUp()
+        {
+            // Here no process's parent can be looked up, as when one ends during the listing.
+            var sleeper = System.Diagnostics.Process.Start("sleep", "30");
+            Assert.True(ProcessManagment.killProcess(sleeper.Id, true));
+            Assert.True(sleeper.WaitForExit(5000));
         }
     }
 }
