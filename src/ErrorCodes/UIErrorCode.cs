@@ -75,5 +75,12 @@ namespace Utils.ErrorCodes
         /// </summary>
         SingleInstanceCheckFailed = 0x00030,
 
+        DriverVersionNotAvailable = 0x00031,
+        UnsupportedWindowsVersion = 0x00032,
+        RstUnsupportedPlatformOrDisk = 0x00033,
+        DetectedDiskIsNotRegularDisk = 0x00034,
+        IoForceStopStorageDevicesIdle = 0x00035,
+        RstUndeterminedStorageDevices = 0x00036,
+
     }
 }

@@ -40,7 +40,7 @@ namespace Utils.Errors
 
         /// <summary>
         /// Splits the packed code into its type and its code, then dispatches to the typed
-        /// overload, which builds the error and sends it.
+        /// overload, which builds the error and sends it. An unknown type is sent here.
         /// </summary>
         public static OptaneError Create(
             uint fullErrorCode,
@@ -77,12 +77,10 @@ namespace Utils.Errors
                         // always Unknown whatever the caller passed.
                         const ErrorCategory defaultErrorCategory = ErrorCategory.Unknown;
                         optaneError = new OptaneError(errorType, errorCode, defaultErrorCategory);
+                        SendError(optaneError);
                         break;
                     }
             }
-
-            // Every path sends the error to the tray before it is returned.
-            SendError(optaneError);
 
             return optaneError;
         }

@@ -68,7 +68,7 @@ namespace Utils.Errors
 
         public OptaneError(IsiStatusErrorCode ssiErrorCode, string fallbackErrorMessage, ErrorCategory errorCategory = ErrorCategory.Unknown)
                 : base(ErrorTypes.IsiStatusErrorType, (uint)ssiErrorCode, 
-                      CreateDefaultErrorMessage(ErrorTypes.OptaneErrorType, (uint)ssiErrorCode), 
+                      CreateDefaultErrorMessage(ErrorTypes.IsiStatusErrorType, (uint)ssiErrorCode), 
                       fallbackErrorMessage)
         {
             ErrorCategory = errorCategory;

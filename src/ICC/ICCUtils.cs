@@ -75,7 +75,7 @@ namespace Utils.ICC
             // If the platform is not configured or its version does not parse, version stays 0 and
             // the older command set is kept.
             double.TryParse(Utils.PlatfromDefinitions.SupportedPlatformsConfigurations.Instance.SupportedPlatforms
-                    .FirstOrDefault(s => s.APSPlatformVersion.Equals(PchSpiFlash.PlatformVersion.ToString())).Version, out version);
+                    .FirstOrDefault(s => s.APSPlatformVersion.Equals(PchSpiFlash.PlatformVersion.ToString()))?.Version, out version);
             // Above version 12 the newer tool takes dash-style arguments and prints "Label: value"
             // lines, so every command and label is swapped.
             if (version > 12)
@@ -163,8 +163,8 @@ namespace Utils.ICC
 
                     }
                     // "change_allowed" is also accepted so the older underscore spelling still
-                    // matches.
-                    if (strTmp.Contains(BCLK_changeallowed) || strTmp.Contains("change_allowed"))
+                    // matches; the freqchangeallowed line, which holds this label too, is read above.
+                    else if (strTmp.Contains(BCLK_changeallowed) || strTmp.Contains("change_allowed"))
                     {
                         if (version > 12)
                         {

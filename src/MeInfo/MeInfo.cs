@@ -656,9 +656,10 @@ namespace Utils.MeInfo
                 string stdOut;
                 string stdErr;
                 string toolpath = AppConfig.GetAbsolutePath(@".\Extensions\HostConfiguration\");
+                // Each argument is quoted, its quotes doubled, so spaces and command characters stay in it.
                 lCmdProcess.RunCommandLine(toolpath,
                     "PETSEnableWrapper.cmd",
-                    user + " " + pwd,
+                    "\"" + user.Replace("\"", "\"\"") + "\" \"" + pwd.Replace("\"", "\"\"") + "\"",
                     null,
                     out stdOut,
                     out stdErr);

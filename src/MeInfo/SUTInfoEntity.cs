@@ -153,19 +153,18 @@ namespace Utils.MeInfo
         public static bool ReadFromMemory(uint registerValue, uint offset, uint bitIndex)
         {
             bool initialized = false;
+            IntPtr objPtr = IntPtr.Zero;
             try
             {
                 _debugLog.Info("ReadFromMemory start");
                 initialized = NalwinWrapper.Initialize();
-                // Eight bytes are allocated although only four are read. If the read throws, this
-                // buffer is not freed.
-                IntPtr objPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(8);
+                // Eight bytes are allocated although only four are read; finally frees them.
+                objPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(8);
                 // Checked addition makes a base plus offset past 0xFFFFFFFF throw
                 // OverflowException rather than read a wrapped address.
                 KernelMemorySpace.ReadProtectedPhysicalMemory(objPtr, checked(registerValue + offset), 4);
                 registerValue = PointerStructureManager.GetValueFromPointer<uint>(objPtr);
                 registerValue = checked((uint)Utility.GetBitField(registerValue, 0, 32, 32));
-                System.Runtime.InteropServices.Marshal.FreeHGlobal(objPtr);
                 // Takes a one-bit field at bitIndex, so the result is 0 or 1 and converts to false
                 // or true.
                 registerValue = checked((uint)Utility.GetBitField(registerValue, bitIndex, 1, 32));
@@ -173,6 +172,7 @@ namespace Utils.MeInfo
             }
             finally
             {
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(objPtr);
                 _debugLog.Info("ReadFromMemory end");
                 if (initialized)
                 {
@@ -188,6 +188,7 @@ namespace Utils.MeInfo
         /// </summary>
         private static bool GetBitValue(uint bus, uint device, uint function, uint firstOffset, uint secondOffset, uint bitIndex)
         {
+            IntPtr objPtr = IntPtr.Zero;
             try
             {
                 NalwinWrapper.Initialize();
@@ -198,16 +199,16 @@ namespace Utils.MeInfo
                 // state offset is added; e.g. 0xFED03005 with offset 0x20 gives 0xFED03020.
                 // Checked arithmetic throws on overflow instead of wrapping to another address.
                 registerValue = checked((registerValue & MASK) + secondOffset);
-                IntPtr objPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(8);
+                objPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(8);
                 KernelMemorySpace.ReadProtectedPhysicalMemory(objPtr, registerValue, 4);
                 registerValue = PointerStructureManager.GetValueFromPointer<uint>(objPtr);
                 registerValue = checked((uint)Utility.GetBitField(registerValue, 0, 32, 32));
-                System.Runtime.InteropServices.Marshal.FreeHGlobal(objPtr);
                 registerValue = checked((uint)Utility.GetBitField(registerValue, bitIndex, 1, 32));
                 return Convert.ToBoolean(registerValue);
             }
             finally
             {
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(objPtr);
                 NalwinWrapper.Exit();
             }
         }

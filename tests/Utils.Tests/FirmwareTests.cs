@@ -173,8 +173,8 @@ namespace Utils.Tests
 
             string tool = Path.Combine(Base, "Extensions", "HostConfiguration");
             Tools.Install("PETSEnableWrapper.cmd", tool);
-            me.RunSutConfigurationTool("admin", "secret");
-            Assert.Equal("enabled for admin", File.ReadAllText(Path.Combine(tool, "hostconfig.state")).Trim());
+            me.RunSutConfigurationTool("Test User", "se&cret");
+            Assert.Equal("enabled for Test User", File.ReadAllText(Path.Combine(tool, "hostconfig.state")).Trim());
         }
 
         [Fact]
@@ -228,8 +228,8 @@ namespace Utils.Tests
     public class IccTests
     {
         const string Answers = @"[gc bclk current]
-freqchangeallowed : 1
 changeallowed : 0
+freqchangeallowed : 1
 min frequency = 24000000 Hz
 ssc percent = 3
 max ssc percent = 5
@@ -326,6 +326,12 @@ icc_boot_status_report = 0x0000b006 (Change Successful)
             File.WriteAllText(Path.Combine(folder, "cct.state"), "");
             Assert.Equal(-1, icc.GetFWLockState(out output));
             Assert.Contains("(FAILURE)", output);
+
+            // A platform missing from the definitions is taken, and only its tool run refused.
+            PchSpiFlash.PlatformVersion = PlatformVersion.NONE;
+            var unlisted = new ICC.ICCUtils();
+            Assert.Throws<ArgumentOutOfRangeException>(() => unlisted.GetFWLockState(out output));
+            PchSpiFlash.PlatformVersion = PlatformVersion.ME_11;
         }
     }
 }
