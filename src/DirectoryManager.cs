@@ -68,9 +68,8 @@ namespace Utils
                 foreach (DirectoryInfo subdir in dirs)
                 {
                     string temppath = Path.Combine(destDirName, subdir.Name);
-                    // The recursive call drops searchPattern and searchOption, so subfolders
-                    // always copy every file of their own level only.
-                    DirectoryCopy(subdir.FullName, temppath, copySubDirs, overwrite);
+                    // Subfolders copy with the same pattern and search option.
+                    DirectoryCopy(subdir.FullName, temppath, copySubDirs, overwrite, searchPattern, searchOption);
                 }
             }
         }

@@ -12,7 +12,7 @@ namespace Utils
 
         public static bool IsInvalidIPAddress(string ipAddress)
         {
-            if (string.IsNullOrEmpty(ipAddress) || ipAddress.Contains("255"))
+            if (string.IsNullOrEmpty(ipAddress) || ipAddress.EndsWith(".255"))
             {
                 return true;
             }

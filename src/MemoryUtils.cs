@@ -13,7 +13,7 @@ namespace Utils
     public class MemoryUtils
     {
         /// <summary>
-        /// The process object is taken once at construction and every getter reads from it.
+        /// The process object is taken once at construction; every getter refreshes it first.
         /// </summary>
         private Process CurrentProcess;
         /// <summary>
@@ -33,6 +33,7 @@ namespace Utils
         /// </summary>
         public string GetPrivateWorkingSet()
         {
+            CurrentProcess.Refresh();
             TotalBytesOfMemoryUsed = CurrentProcess.PrivateMemorySize64;
             // Bytes are divided by 1024 twice and rounded to two decimals, e.g. 52428800 gives "50
             // MB". ToString uses the current culture, so the decimal separator may be a comma.
@@ -45,6 +46,7 @@ namespace Utils
         /// </summary>
         public string GetPeakWorkingSet()
         {
+            CurrentProcess.Refresh();
             TotalBytesOfMemoryUsed = CurrentProcess.PeakWorkingSet64;
             return Math.Round((TotalBytesOfMemoryUsed / 1024.0 / 1024.0), 2).ToString() + " MB";
         }
@@ -54,6 +56,7 @@ namespace Utils
         /// </summary>
         public string GetWorkingSet()
         {
+            CurrentProcess.Refresh();
             TotalBytesOfMemoryUsed = CurrentProcess.WorkingSet64;
             return Math.Round((TotalBytesOfMemoryUsed / 1024.0 / 1024.0), 2).ToString() + " MB";
         }

@@ -177,13 +177,15 @@ namespace Utils
             {
                 throw new ArgumentException("Line number given for bottomLineNum (" + bottomLineNum + ") exceeds total line amount (" + lines.Length + ").");
             }
+            if (topLineNum > lines.Length)
+            {
+                throw new ArgumentException("Line number given for topLineNum (" + topLineNum + ") exceeds total line amount (" + lines.Length + ").");
+            }
             #endregion checks and init
 
             #region range
-            // The upper bound is exclusive: Range(s, 2, 4) returns lines 2 and 3. topLineNum may
-            // exceed the line count and then fails with an index error, since only the lower bound
-            // is checked.
-            for (int i = bottomLineNum - 1; i < topLineNum - 1; i++)
+            // Both bounds are included: Range(s, 2, 4) returns lines 2, 3 and 4.
+            for (int i = bottomLineNum - 1; i < topLineNum; i++)
             {
                 sb.Append(lines[i]);
                 // Each line, including the last one returned, is followed by the separator.
@@ -208,8 +210,7 @@ namespace Utils
 
             if (string.IsNullOrEmpty(toParse))
                 throw new ArgumentNullException("toParse");
-            // As in Range, lineNum is a one-based starting line, not a count: Tail(s, 3) returns
-            // from line 3 through the end.
+            // lineNum is a count: Tail(s, 3) returns the last three lines.
             if (lineNum == 0)
                 throw new ArgumentException("Line number given: 0\nThe line number is not zero based");
 
@@ -231,7 +232,7 @@ namespace Utils
             }
 
             // get the lines
-            for (int i = lineNum - 1; i < lines.Length; i++ )
+            for (int i = lines.Length - lineNum; i < lines.Length; i++ )
             {
                 sb.Append(lines[i]);
                 sb.Append(LINE_SEPERATORS);
@@ -254,8 +255,7 @@ namespace Utils
 
             if (string.IsNullOrEmpty(toParse))
                 throw new ArgumentNullException("toParse");
-            // lineNum is one-based and exclusive here: Head(s, 3) returns lines 1 and 2 only, and
-            // Head(s, 1) returns an empty string.
+            // lineNum is a count: Head(s, 3) returns the first three lines.
             if (lineNum == 0)
                 throw new ArgumentException("Line number given: 0\nThe line number is not zero based");
 
@@ -277,7 +277,7 @@ namespace Utils
             }
 
             // get the lines
-            for (int i = 0; i < lineNum - 1; i++)
+            for (int i = 0; i < lineNum; i++)
             {
                 sb.Append(lines[i]);
                 sb.Append(LINE_SEPERATORS);

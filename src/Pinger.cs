@@ -113,7 +113,8 @@ namespace Utils
                 // TTL bands: exactly 64 for HOST_Android_OS, 121-129 for HOST_OS, 251-255 for ME.
                 // A reply whose TTL falls outside the band for its destination fails, even though
                 // the host answered.
-                int ttl = reply.Options.Ttl;
+                // An IPv6 reply has no options, and so no TTL that matches a band.
+                int ttl = reply.Options?.Ttl ?? 0;
                 if (dest == PingDestination.HOST_Android_OS)
                     return ttl == 64;
 

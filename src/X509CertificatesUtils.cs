@@ -37,19 +37,16 @@ namespace Utils
 
                             try
                             {
-                                // The PFX is written to a relative path, so it lands in the
-                                // current working directory and is not deleted afterwards.
-                                File.WriteAllBytes("tempCert.pfx", cert.Export(X509ContentType.Pfx));
-                                // The file name here differs from the one written only in case;
-                                // this works on Windows because its file names ignore case.
-                                cert.Import("tempcert.pfx");
+                                // The PFX stays in memory, and its key is kept in the user's key
+                                // store so that the stored certificate can still use it.
+                                cert.Import(cert.Export(X509ContentType.Pfx), (string)null, X509KeyStorageFlags.PersistKeySet | X509KeyStorageFlags.UserKeySet);
 
 
                                 store.Add(cert);
                             }
                             finally
                             {
-                                //This is important so we can remove our private key.
+                                //This releases the certificate; the persisted key stays.
                                 if (cert != null) cert.Dispose();
                             }
                         }

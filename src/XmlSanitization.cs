@@ -14,8 +14,9 @@ namespace Utils
             StringBuilder sbOutput = new StringBuilder(xmlToCheck.Length);
 
             // Iterate through characters in the string
-            foreach (char charToCheck in xmlToCheck)
+            for (int i = 0; i < xmlToCheck.Length; i++)
             {
+                char charToCheck = xmlToCheck[i];
                 // If the character is valid, append to
                 // the output StringBuilder
                 if (IsLegalChar(charToCheck) == true)
@@ -23,6 +24,12 @@ namespace Utils
                     // Characters that fail the check are dropped, not replaced, so the output can
                     // be shorter than the input.
                     sbOutput.Append(charToCheck);
+                }
+                // A surrogate pair is one character outside the Basic Multilingual Plane, which
+                // XML allows.
+                else if (char.IsSurrogatePair(xmlToCheck, i))
+                {
+                    sbOutput.Append(xmlToCheck, i++, 2);
                 }
             }
             return sbOutput.ToString();
@@ -32,9 +39,9 @@ namespace Utils
         // return false.
         private static bool IsLegalChar(int charToCheck)
         {
-            // Each char is checked alone as a UTF-16 unit, so both halves of a surrogate pair,
-            // 0xD800 to 0xDFFF, are removed, and so are characters outside the Basic Multilingual
-            // Plane. The check above 0x10FFFF can never match a char.
+            // Each char is checked alone as a UTF-16 unit, so a surrogate, 0xD800 to 0xDFFF, fails
+            // here; Sanitize keeps the halves of a whole pair. The check above 0x10FFFF can never
+            // match a char.
             return !(charToCheck != 0x9
                 && charToCheck != 0xA
                 && charToCheck != 0xD

@@ -276,9 +276,10 @@ namespace Utils
 
             settings.ValidationType = ValidationType.Schema;
             settings.ValidationFlags |= XmlSchemaValidationFlags.ProcessInlineSchema;
-            // ProcessSchemaLocation lets the document point at its own schema files; without a
-            // schema there is nothing to check, so validation passes.
+            // ProcessSchemaLocation lets the document point at its own schema files, which are read
+            // from its folder only; without a schema there is nothing to check, so validation passes.
             settings.ValidationFlags |= XmlSchemaValidationFlags.ProcessSchemaLocation;
+            settings.XmlResolver = new FolderResolver(Path.GetDirectoryName(Path.GetFullPath(fileName)));
             settings.ValidationFlags |= XmlSchemaValidationFlags.ReportValidationWarnings;
             // Errors throw from the callback, stopping the read at the first error; warnings are
             // only logged.
@@ -289,6 +290,26 @@ namespace Utils
                 //Reading all xml structure
                 while (reader.Read())
                 { }
+            }
+        }
+
+        /// <summary>
+        /// Resolves files inside one folder only.
+        /// </summary>
+        private class FolderResolver : XmlUrlResolver
+        {
+            private readonly string _folder;
+
+            public FolderResolver(string folder)
+            {
+                _folder = folder + Path.DirectorySeparatorChar;
+            }
+
+            public override object GetEntity(Uri absoluteUri, string role, Type ofObjectToReturn)
+            {
+                if (!absoluteUri.IsFile || !Path.GetFullPath(absoluteUri.LocalPath).StartsWith(_folder, StringComparison.OrdinalIgnoreCase))
+                    throw new XmlException(string.Format("{0} is outside the folder {1}", absoluteUri, _folder));
+                return base.GetEntity(absoluteUri, role, ofObjectToReturn);
             }
         }
 

@@ -41,7 +41,7 @@ namespace Utils.PrerequesDownload
 
             using (System.Net.WebClient wb = new System.Net.WebClient())
             {
-                wb.OpenRead(new Uri(downLoadableFile));
+                wb.OpenRead(new Uri(downLoadableFile)).Close();
                 downloadFileSize = float.Parse(wb.ResponseHeaders["Content-Length"]);
                 wb.CancelAsync();
                 wb.Dispose();
@@ -90,7 +90,7 @@ namespace Utils.PrerequesDownload
             long filesize = 0;
             using (System.Net.WebClient wb = new System.Net.WebClient())
             {
-                wb.OpenRead(new Uri(link));
+                wb.OpenRead(new Uri(link)).Close();
                 filesize = Convert.ToInt64(wb.ResponseHeaders["Content-Length"]);
                 wb.CancelAsync();
                 wb.Dispose();

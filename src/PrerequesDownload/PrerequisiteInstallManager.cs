@@ -155,7 +155,7 @@ namespace Utils.PrerequesDownload
         {
             try
             {
-                string httpLoc = "http://distfiles.gentoo.org/releases/amd64/autobuilds/";
+                string httpLoc = "https://distfiles.gentoo.org/releases/amd64/autobuilds/";
                 Prerequisite value = listofDownloads.Where(x => x.DownloadInfo.Name == "BootableISOImage").FirstOrDefault();
                 if (value != null)
                 {

@@ -65,6 +65,10 @@ namespace Utils.Tests
             Assert.Equal(4, XmlUtils.DeserializeAndValidate<Sample>(file, s => XmlUtils.Validate(file)).Count);
             File.WriteAllText(Path.Combine(folder, "bad.xml"), Doc("four").Replace("<Count>four</Count>", "<Count>1</Count><Extra />"));
             Assert.Throws<Exception>(() => XmlUtils.DeserializeAndValidate<Sample>(Path.Combine(folder, "bad.xml"), s => XmlUtils.Validate(Path.Combine(folder, "bad.xml"))));
+            // A schema outside the document's folder is not read, so nothing checks the document.
+            File.WriteAllText(Path.Combine(folder, "..", "outside.xsd"), File.ReadAllText(Path.Combine(folder, "sample.xsd")).Replace("xs:int", "xs:boolean"));
+            File.WriteAllText(file, Doc("4").Replace("sample.xsd", "../outside.xsd"));
+            XmlUtils.Validate(file);
         }
 
         [Fact]
@@ -240,6 +244,7 @@ namespace Utils.Tests
             File.WriteAllText(Path.Combine(source, "a.txt"), "a");
             File.WriteAllText(Path.Combine(source, "b.log"), "b");
             File.WriteAllText(Path.Combine(source, "sub", "c.txt"), "c");
+            File.WriteAllText(Path.Combine(source, "sub", "e.log"), "e");
             File.WriteAllText(Path.Combine(source, "sub", "deeper", "d.txt"), "d");
 
             string all = Path.Combine(Tools.NewFolder(), "all");
@@ -249,6 +254,9 @@ namespace Utils.Tests
             string flat = Path.Combine(Tools.NewFolder(), "flat");
             DirectoryManager.DirectoryCopy(source, flat, false, false, "*.txt");
             Assert.Equal(new[] { "a.txt", "c.txt", "d.txt" }, Directory.GetFiles(flat).Select(Path.GetFileName).OrderBy(n => n));
+            string tree = Path.Combine(Tools.NewFolder(), "tree");
+            DirectoryManager.DirectoryCopy(source, tree, true, false, "*.txt", SearchOption.TopDirectoryOnly);
+            Assert.Equal(new[] { "c.txt" }, Directory.GetFiles(Path.Combine(tree, "sub")).Select(Path.GetFileName));
 
             string reports = Path.Combine(Tools.NewFolder(), "reports");
             Assert.True(General.CreateReportDirectories(reports));

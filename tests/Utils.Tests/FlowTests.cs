@@ -96,10 +96,13 @@ namespace Utils.Tests
 
             string text = string.Join("\r\r\n", "one", "two", "three", "four");
             Assert.Equal(4, parser.LineAmount(text));
-            Assert.Equal("one\r\r\ntwo\r\r\n", parser.Head(text, 3));
-            Assert.Equal("three\r\r\nfour\r\r\n", parser.Tail(text, 3));
-            Assert.Equal("two\r\r\nthree\r\r\n", parser.Range(text, 2, 4));
+            Assert.Equal("one\r\r\ntwo\r\r\nthree\r\r\n", parser.Head(text, 3));
+            Assert.Equal("one\r\r\n", parser.Head(text, 1));
+            Assert.Equal("three\r\r\nfour\r\r\n", parser.Tail(text, 2));
+            Assert.Equal("two\r\r\nthree\r\r\nfour\r\r\n", parser.Range(text, 2, 4));
+            Assert.Equal("two\r\r\n", parser.Range(text, 2, 2));
             Assert.Throws<ArgumentException>(() => parser.Range(text, 3, 2));
+            Assert.Throws<ArgumentException>(() => parser.Range(text, 3, 5));
             Assert.Throws<ArgumentException>(() => parser.Head(text, 0));
             Assert.Equal(new[] { "wo", "hree" }, parser.LinesAfterString(text, "t"));
             Assert.Equal(new[] { "tw", "f" }, parser.LinesBeforeString(text, "o"));
@@ -162,6 +165,7 @@ namespace Utils.Tests
 
             Assert.Equal("a%2Ab%21c%2Dd%27%28e%29%2Ef", SpecialUriEncoder.EncodeUriUnescapedCharacters("a*b!c-d'(e).f"));
             Assert.Equal("a\tb\nc", XmlSanitization.Sanitize("a\u0001\tb\nc\uFFFF"));
+            Assert.Equal("a\U0001F600b", XmlSanitization.Sanitize("a\U0001F600b\uD800"));
 
             var one = new EnumObject<int>("One", 1);
             Assert.Equal(new EnumObject<int>("One", 1), one);
@@ -174,6 +178,7 @@ namespace Utils.Tests
             Assert.Matches(@"^\d{8}_\d{6}$", DateTimeUtils.GetTimestamp());
 
             Assert.False(IPUtility.IsInvalidIPAddress("127.0.0.1"));
+            Assert.False(IPUtility.IsInvalidIPAddress("10.255.1.1"));
             Assert.True(IPUtility.IsInvalidIPAddress("100.64.1.1"));
             Assert.True(IPUtility.IsInvalidIPAddress("::1"));
             Assert.True(IPUtility.IsInvalidIPAddress(""));
