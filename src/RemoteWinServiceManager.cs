@@ -161,8 +161,15 @@ namespace Utils
 		public string StartService(string serviceName)
 		{
 			// Forces the start mode to Automatic before starting, and keeps it set even if the
-			// start fails.
-			ChangeServiceStartupType(serviceName, "Automatic");
+			// start fails. A service that does not exist is reported as such.
+			try
+			{
+				ChangeServiceStartupType(serviceName, "Automatic");
+			}
+			catch (ArgumentException)
+			{
+				return "ServiceNotFound";
+			}
 
 			using (ManagementObject serviceObject = new ManagementObject(new ManagementPath(string.Format("Win32_Service.Name='{0}'", EscapeWqlValue(serviceName)))))
 			{

@@ -68,6 +68,9 @@ namespace Utils.OSUtilities
         [DllImport("kernel32.dll", SetLastError = true)]
         private static extern bool SetSystemTime(ref SYSTEMTIME st);
 
+        [DllImport("kernel32.dll")]
+        private static extern ulong GetTickCount64();
+
         //structure of system time
         public struct SYSTEMTIME
         {
@@ -107,9 +110,9 @@ namespace Utils.OSUtilities
                 systemTime.Second = (short)consoleDateTimeUTC.Second;
                 systemTime.Milliseconds = (short)consoleDateTimeUTC.Millisecond;
                 _debugLog.DebugFormat("Adjusting the SUT OS timezone based on console time {0}", consoleDateTime);
-                // The return value is discarded. If setting the time fails, for example for lack
-                // of privilege, execution still goes on to the time zone step.
-                _ = SetSystemTime(ref systemTime); // this should set the time based on the time of the console (UTC)                  
+                // A failure, for example for lack of privilege, is thrown with the system's error.
+                if (!SetSystemTime(ref systemTime)) // this should set the time based on the time of the console (UTC)                  
+                    throw new System.ComponentModel.Win32Exception();
                 _debugLog.DebugFormat("Done");
 
                 // this will adjust the timezone (AUTOMATCH)
@@ -132,10 +135,10 @@ namespace Utils.OSUtilities
             }
             catch (Exception e)
             {
-                // Errors are logged only when debug is enabled; otherwise they are swallowed
-                // without a trace.
+                // Errors are logged only when debug is enabled, and go on to the caller.
                 if (_debugLog.IsDebugEnabled)
                     _debugLog.Error("--> Set Local Agent Time same as Console: {0}", e);
+                throw;
             }
         }
 
@@ -372,9 +375,10 @@ namespace Utils.OSUtilities
         /// </summary>
         public DateTime LastBootTime
         {
-            // Derived from Environment.TickCount, the milliseconds elapsed since boot, rather than
-            // from the WMI LastBootUpTime value.
-            get { return DateTime.Now.AddMilliseconds(-Environment.TickCount); }
+            // Derived from the milliseconds elapsed since boot rather than from the WMI
+            // LastBootUpTime value: on Windows GetTickCount64, as Environment.TickCount turns
+            // negative after 24.9 days.
+            get { return DateTime.Now.AddMilliseconds(Environment.OSVersion.Platform == PlatformID.Win32NT ? -(double)GetTickCount64() : -Environment.TickCount); }
         }
 
         #endregion

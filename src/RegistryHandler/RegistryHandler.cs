@@ -86,6 +86,7 @@ namespace Utils.RegistryHandler
                 if (!Enum.TryParse(registryValueKind, out parsedRegistryValueKind))
                 {
                     errorMessage = string.Format("Invalid registry Value Kind {0}", registryValueKind);
+                    return false;
                 }
                 Registry.SetValue(entryPath, stringKey, destValue, parsedRegistryValueKind);
             }
@@ -126,7 +127,8 @@ namespace Utils.RegistryHandler
                 entryPath = UpdateRegistryEntryPath(entryPath);
 
             //  Currently "HKEY_USERS", "HKEY_PERFORMANCE_DATA", "HKEY_CURRENT_CONFIG", "HKEY_DYN_DATA" not supported in method-CheckIfEntryExistAtRegistry
-            var subKey = Registry.LocalMachine.OpenSubKey(entryPath);
+            // The path is under HKEY_LOCAL_MACHINE, with or without the hive's name, as the other methods take it.
+            var subKey = Registry.LocalMachine.OpenSubKey(entryPath.Replace(@"HKEY_LOCAL_MACHINE\", string.Empty));
             if (subKey == null)
                 return false;
 

@@ -97,9 +97,13 @@ namespace Utils.Tests
                 Assert.Equal("7", service.Client.GetValueFromRegistry(key, "Count", out error));
                 Assert.Equal("", service.Client.GetValueFromRegistry(key, "Missing", out error));
                 Assert.StartsWith("A key with the name: Missing does not exist", error);
+                Assert.False(service.Client.SetValueAtRegistryWithValueKind(key, "Kind", 1, "NoSuchKind", out error));
+                Assert.Equal("Invalid registry Value Kind NoSuchKind", error);
+                Assert.Equal("", service.Client.GetValueFromRegistry(key, "Kind", out error));
 
                 Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\UtilsTests\Present").Close();
                 Assert.True(service.Client.CheckIfEntryExistAtRegistry(@"SOFTWARE\UtilsTests\Present"));
+                Assert.True(service.Client.CheckIfEntryExistAtRegistry(@"HKEY_LOCAL_MACHINE\SOFTWARE\UtilsTests\Present"));
                 Assert.False(service.Client.CheckIfEntryExistAtRegistry(@"SOFTWARE\UtilsTests\Absent"));
             }
         }
@@ -136,6 +140,11 @@ namespace Utils.Tests
 
                 Assert.Throws<FaultException<ExceptionDetail>>(() => service.Client.ReadAndCloseTXTFile("../outside.txt"));
                 Assert.InRange(service.Client.LastBootTime, DateTime.Now.AddMilliseconds(-Environment.TickCount - 60000), DateTime.Now);
+                // Here the system time can't be set (there is no kernel32), and the caller is told.
+                Assert.Throws<FaultException<ExceptionDetail>>(() => service.Client.SetLocalAgentTime("UTC", DateTime.Now));
+
+                // A call's fault reaches the code that ran it through Using.
+                Assert.Throws<FaultException<ExceptionDetail>>(() => ((ICommunicationObject)service.Client).Using(c => ((IOSUtilities)c).ReadAndCloseTXTFile("../outside.txt")));
             }
         }
 
