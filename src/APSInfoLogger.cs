@@ -247,7 +247,8 @@ namespace Utils
                     sb.AppendFormat("System State: ({0})", SystemState);
                 }
 
-                if (previousLogInfo.MeState.Length != 0 && previousLogInfo.MeState != MeState)
+                // The ME state is null when a logger that doesn't track it comes first.
+                if (!string.IsNullOrEmpty(previousLogInfo.MeState) && previousLogInfo.MeState != MeState)
                 {
                     sb.AppendFormat(", ME State: ({0}->{1})", previousLogInfo.MeState, MeState);
                 }

@@ -14,7 +14,7 @@ namespace Utils
         {
             XmlDocument doc;
             string description = "";
-            string xmlFilePath = "..\\..\\Resources\\StepsData" + stepName;
+            string xmlFilePath = "..\\..\\Resources\\StepsData\\" + stepName;
             xmlFilePath = xmlFilePath + "\\" + stepName + ".xml";
             doc = new XmlDocument
             {

@@ -97,7 +97,7 @@ namespace Utils.FIT
                 logger.LogAction($"Looking for unit number {next} of step {Step} in test flow File ");
                 
                 Answer answer = answersList.Find(a => a.Number.Equals(Int32.Parse(next)));
-                if (answer.Number == default(int) && answer.OptionsList == null)
+                if (answer.Number == default(int) || answer.OptionsList == null)
                 {
                     logger.LogResult($"Failed : uint whose number is {next} is not found or is not working properly");
                     return false;

@@ -16,6 +16,8 @@ namespace Utils.ResultsLog
         object _watingActionLock;
         List<ILoggerRecord> _records;
         object _recordsLock;
+        // The record that the next LogResult completes.
+        ILoggerRecord _pendingAction;
         
         public RecordsLogger()
         {
@@ -37,6 +39,7 @@ namespace Utils.ResultsLog
             {
                 ILoggerRecord rec = new LoggerRecord(DateTime.Now, string.Format(msg, args), null);
                 _records.Add(rec);
+                _pendingAction = rec;
                 WaitingAction = true;
             }
         }
@@ -51,7 +54,7 @@ namespace Utils.ResultsLog
             {
                 // The record is boxed, so setting Result and the time here changes the stored
                 // entry in place.
-                ILoggerRecord rec = _records[_records.Count - 1];// get last action log
+                ILoggerRecord rec = _pendingAction;// get the pending action log, which a merge may have moved
                 rec.Result = string.Format(msg, args);
                 SetResultTime(ref rec);
                 WaitingAction = false;
@@ -89,10 +92,9 @@ namespace Utils.ResultsLog
                 rec.Result = resultMsg;
             }
             rec.ActionTimeStamp = DateTime.Now;
-            // _records is read here outside the lock.
-            SetResultTime(ref rec);
             lock (_recordsLock)
             {
+                SetResultTime(ref rec);
                 _records.Add(rec);
             }
         }
@@ -126,10 +128,12 @@ namespace Utils.ResultsLog
 
         public void Merge(ILoggerRecord[] other)
         {
-            // This path takes no lock, unlike the other record changes. Sorting by result time
-            // places the merged records in time order.
-            _records.AddRange(other);
-            _records.Sort();
+            // Sorting by result time places the merged records in time order.
+            lock (_recordsLock)
+            {
+                _records.AddRange(other);
+                _records.Sort();
+            }
         }
         #endregion
 
@@ -144,11 +148,12 @@ namespace Utils.ResultsLog
                     return _records.ToArray();
                 }
             }
-            // The setter appends instead of replacing.
+            // The setter replaces the records.
             set
             {
                 lock (_recordsLock)
                 {
+                    _records.Clear();
                     _records.AddRange(value);
                 }
             }

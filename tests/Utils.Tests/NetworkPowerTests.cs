@@ -151,6 +151,17 @@ namespace Utils.Tests
             Assert.Equal(trace, logger.Logs.Select(r => r.Result));
             Assert.Equal(trace, logger.Logs.Select(r => r.Result));
             Assert.All(logger.Logs, r => Assert.Equal("APS Trace", r.Action));
+
+            // The first logger of an agent process, one that doesn't track the ME state.
+            APSInfoLogger.ResetLastAPSInfo();
+            typeof(APSInfoLogger).GetField("_LastMEState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            var untracked = new APSInfoLogger(driver, APSInfoLogger.LowestRefreshFrequency, false);
+            untracked.StartLogging();
+            Thread.Sleep(400);
+            driver.Source = (int)PowerSource.AC;
+            Thread.Sleep(400);
+            untracked.StopLogging();
+            Assert.Equal(new[] { "System State: (S3), ME State: (), Power Source: (DC)", "System State: (S3), ME State: (), Power Source: (DC->AC)" }, untracked.Logs.Select(r => r.Result));
         }
 
         [Fact]
@@ -164,8 +175,8 @@ namespace Utils.Tests
             string root = Tools.NewFolder();
             string work = Path.Combine(root, "a", "b");
             Directory.CreateDirectory(work);
-            Directory.CreateDirectory(Path.Combine(root, "Resources", "StepsDataBoot"));
-            File.WriteAllText(Path.Combine(root, "Resources", "StepsDataBoot", "Boot.xml"), "<Step><Description>Boots the SUT</Description></Step>");
+            Directory.CreateDirectory(Path.Combine(root, "Resources", "StepsData", "Boot"));
+            File.WriteAllText(Path.Combine(root, "Resources", "StepsData", "Boot", "Boot.xml"), "<Step><Description>Boots the SUT</Description></Step>");
             string previous = Directory.GetCurrentDirectory();
             Directory.SetCurrentDirectory(work);
             try
