@@ -65,12 +65,12 @@ namespace Utils
         /// </summary>
         public string GetValuesBySectionAndName (string Section, string Name)
         {
-             AutomationParameter ap= new AutomationParameter();
+             AutomationParameter ap= null;
 
              string Value = "";
 
-             // Reads the static singleton rather than this instance.
-             Section section = _singleton.FirstOrDefault(x => x.SectionName == Section);
+             // Reads the current singleton, loaded again after a save, rather than this instance.
+             Section section = Instance.FirstOrDefault(x => x.SectionName == Section);
 
              if (section != null)
              {
@@ -95,7 +95,7 @@ namespace Utils
         {
             AutomationParameter ap = new AutomationParameter();
 
-            ap = _singleton.FirstOrDefault(x => x.SectionName == Section).AutomationParameter.FirstOrDefault(p => p.Name == Name);
+            ap = Instance.FirstOrDefault(x => x.SectionName == Section).AutomationParameter.FirstOrDefault(p => p.Name == Name);
 
             return ap;
         }

@@ -88,9 +88,9 @@ namespace Utils
             // Returns "0" when no parameter matches, but null when it matches and the chosen value
             // is not set.
             string paramToReturn = "0";
-            // Instance methods read _singleton rather than this, so they work on the current
+            // Instance methods read Instance rather than this, so they work on the current
             // shared list even if called on an older instance.
-            param = _singleton.FirstOrDefault(x => (x.Section == section) && (x.Name == name));
+            param = Instance.FirstOrDefault(x => (x.Section == section) && (x.Name == name));
             if (param != null)
             {
                 if (generalParamValueType == GeneralParameterValueTypes.ANDROID)
@@ -111,7 +111,7 @@ namespace Utils
         public List<string> SectionNames()
         {
             List<string> list = new List<string>();
-            return _singleton.Select(x => x.Section).Distinct().ToList();
+            return Instance.Select(x => x.Section).Distinct().ToList();
         }
 
         /// <summary>
@@ -123,7 +123,7 @@ namespace Utils
        public GeneralParameter GetValuesBySectionAndName(string section, string name)
         {
             GeneralParameter param = new GeneralParameter();
-            param = _singleton.FirstOrDefault(x => (x.Section == section) && (x.Name == name));
+            param = Instance.FirstOrDefault(x => (x.Section == section) && (x.Name == name));
             return param;
         }
 

@@ -187,7 +187,8 @@ namespace Utils.GlobalParameter
             {
                 lock (_GlobalParameterLock)
                 {
-                    value = _GlobalParameters[name.ToUpper().Trim()].Value;
+                    GlobalParameterData parameter = _GlobalParameters[name.ToUpper().Trim()];
+                    value = parameter.Value ?? parameter.DefaultValue;
                 }
             }
             return value;
@@ -342,10 +343,11 @@ namespace Utils.GlobalParameter
             bool found = false;
 
             // check for the $(xxx) pattern
-            if (Regex.Match(str.Trim(), GLOBAL_PARAMETER_FORMAT_REGEXP, RegexOptions.IgnoreCase).Success)
+            Match match = Regex.Match(str.Trim(), GLOBAL_PARAMETER_FORMAT_REGEXP, RegexOptions.IgnoreCase);
+            if (match.Success)
             {
-                // strip off the $()
-                string key = str.Trim().Substring(2, str.Trim().Length - 3).ToUpper();
+                // the name inside the $()
+                string key = match.Groups[1].Value.ToUpper();
 
                 lock (_GlobalParameterLock)
                 {

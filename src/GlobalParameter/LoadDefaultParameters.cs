@@ -92,6 +92,8 @@ namespace Utils.GlobalParameter
 
                 doc.Save(Path.Combine(Instance.ProjectPath, Instance.XMLFileName));
             }
+            else
+                success = false;
             return success;
         }
 
@@ -138,6 +140,8 @@ namespace Utils.GlobalParameter
 
                 doc.Save(Path.Combine(ProjectPath, xmlFileName));
             }
+            else
+                success = false;
             return success;
         }
 

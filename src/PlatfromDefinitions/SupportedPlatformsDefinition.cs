@@ -122,11 +122,10 @@ namespace Utils.PlatfromDefinitions
                 // current working directory.
                 path = AppDomain.CurrentDomain.BaseDirectory;
 
-                // Each separator-delimited segment that parses as a PackageDirectoryFormatItems
-                // member is replaced; any other segment is appended as is. For example,
-                // "Tools\SKU\WinBits\bin" becomes base\Tools\<sku>\<WinBits>\bin. Enum.TryParse is
-                // case-sensitive here and also accepts numeric segments, so a segment such as "1"
-                // is treated as a member.
+                // Each separator-delimited segment SKU or WinBits is replaced; any other segment is
+                // appended as is. For example, "Tools\SKU\WinBits\bin" becomes
+                // base\Tools\<sku>\<WinBits>\bin. Enum.TryParse is case-sensitive here and also
+                // accepts numeric segments, so a segment such as "1" reaches the switch.
                 foreach (var part in currentTool.Path.Split(System.IO.Path.DirectorySeparatorChar))
                 {
                     PackageDirectoryFormatItems pdItem;
@@ -144,6 +143,10 @@ namespace Utils.PlatfromDefinitions
                                 break;
                             case PackageDirectoryFormatItems.WinBits:
                                 path = System.IO.Path.Combine(path, WinBits.ToString());
+                                break;
+                            // A number or a member with nothing to put in its place stays as it is.
+                            default:
+                                path = System.IO.Path.Combine(path, part);
                                 break;
                         }
                     }

@@ -76,11 +76,17 @@ namespace Utils.Tests
         {
             Assert.Equal("QuestionsToUser", AutomationParameters.Instance.GetValuesBySectionAndName("SPI/PSS Automation", "AnswerSource"));
             Assert.Equal("", AutomationParameters.Instance.GetValuesBySectionAndName("APS", "Missing"));
+            Assert.Equal("", AutomationParameters.Instance.GetValuesBySectionAndName("No section", "Missing"));
             Assert.True(ManualOrAutomatedTeststep.IsManualPSS());
+            var kept = AutomationParameters.Instance;
             try
             {
                 AutomationParameters.GetAutomationParameter("SPI/PSS Automation", "AnswerSource").Value = "ImageValues";
-                AutomationParameters.Instance.UpdateParametersFile();
+                // Each lookup right after a save reads the saved file.
+                kept.UpdateParametersFile();
+                Assert.Equal("ImageValues", kept.GetValuesBySectionAndName("SPI/PSS Automation", "AnswerSource"));
+                kept.UpdateParametersFile();
+                Assert.Equal("ImageValues", AutomationParameters.GetAutomationParameter("SPI/PSS Automation", "AnswerSource").Value);
                 Assert.Contains("<Value>ImageValues</Value>", File.ReadAllText(AppConfig.AutomationParametersXML));
                 Assert.False(ManualOrAutomatedTeststep.IsManualPSS());
             }
@@ -174,6 +180,7 @@ namespace Utils.Tests
             manager.Clear();
             manager.AddGlobalParameter("Timeout", "30", ParameterValueTypes.NUMERIC, "seconds");
             Assert.Equal("30", manager["timeout"]);
+            Assert.Equal("30", manager.GetGlobalParameter("Timeout"));
             manager["Timeout"] = "45";
             Assert.Equal("45", manager.GetGlobalParameter("TIMEOUT"));
             manager.SetGlobalParameter("Host", "10.0.0.5", ParameterValueTypes.IP, "address");
@@ -225,6 +232,11 @@ namespace Utils.Tests
             Assert.True(defaults.SaveGeneralOriginalValuesToXMLFile("Timeouts", "General.xml", new Dictionary<string, string> { { "BootTimeout", "120" } }));
             Assert.True(defaults.SaveGeneralOriginalValuesToXMLFile("Timeouts", "General.xml", new Dictionary<string, string> { { "BootTimeout", "999" } }));
             Assert.Equal("120", defaults.GetOriginalParameters(Path.Combine(defaults.ProjectPath, "General.xml"), "Timeouts", true)["BootTimeout"]);
+
+            // A file that can't be made is no success.
+            defaults.ProjectPath = Path.Combine(Tools.NewFolder(), "missing");
+            Assert.False(defaults.SaveOriginalValuesToXMLFile());
+            Assert.False(defaults.SaveGeneralOriginalValuesToXMLFile("Timeouts", "General.xml", new Dictionary<string, string> { { "BootTimeout", "120" } }));
         }
 
         [Fact]
