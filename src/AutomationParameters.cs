@@ -102,14 +102,14 @@ namespace Utils
 
         private static void UpdateAutomationParameter()
         {
-            XmlSerializer xmlSerializer = new XmlSerializer(_singleton.GetType());
+            XmlSerializer xmlSerializer = new XmlSerializer(Instance.GetType());
 
 
 
-            // Writes the in-memory singleton back over the configured file.
+            // Writes the in-memory singleton, loaded again after a save, back over the configured file.
             using (TextWriter writer = new StreamWriter(Configuration.AppConfig.AutomationParametersXML))
             {
-                xmlSerializer.Serialize(writer, _singleton);
+                xmlSerializer.Serialize(writer, Instance);
 
                 if (System.Environment.OSVersion.Platform == System.PlatformID.Win32NT)
                     File.SetAccessControl(

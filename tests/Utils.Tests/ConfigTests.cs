@@ -86,6 +86,7 @@ namespace Utils.Tests
                 kept.UpdateParametersFile();
                 Assert.Equal("ImageValues", kept.GetValuesBySectionAndName("SPI/PSS Automation", "AnswerSource"));
                 kept.UpdateParametersFile();
+                kept.UpdateParametersFile();
                 Assert.Equal("ImageValues", AutomationParameters.GetAutomationParameter("SPI/PSS Automation", "AnswerSource").Value);
                 Assert.Contains("<Value>ImageValues</Value>", File.ReadAllText(AppConfig.AutomationParametersXML));
                 Assert.False(ManualOrAutomatedTeststep.IsManualPSS());
