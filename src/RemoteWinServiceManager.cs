@@ -114,7 +114,9 @@ namespace Utils
 					if (service == null)
 						throw new ArgumentException(String.Format("serviceName {0} not found", serviceName));
 
-					if (!service["StartMode"].ToString().Equals(newStartupType, StringComparison.CurrentCultureIgnoreCase))
+					// WMI reports the automatic mode as "Auto", the name ChangeStartMode takes is "Automatic".
+					string startMode = service["StartMode"].ToString();
+					if (!(startMode == "Auto" ? "Automatic" : startMode).Equals(newStartupType, StringComparison.CurrentCultureIgnoreCase))
 					{
 						try
 						{

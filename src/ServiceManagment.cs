@@ -30,9 +30,11 @@ namespace Utils
                         throw new ArgumentException(string.Format("serviceName {0} not found", serviceName));
                     }
 
-                    // The current StartMode text is compared to the enum name ignoring case. When
-                    // they already match nothing is changed and false is returned.
-                    if (!item["StartMode"].ToString().Equals(newStartupType.ToString(), StringComparison.CurrentCultureIgnoreCase))
+                    // The current StartMode text, with WMI's "Auto" read as "Automatic", is compared
+                    // to the enum name ignoring case. When they already match nothing is changed and
+                    // false is returned.
+                    string startMode = item["StartMode"].ToString();
+                    if (!(startMode == "Auto" ? "Automatic" : startMode).Equals(newStartupType.ToString(), StringComparison.CurrentCultureIgnoreCase))
                     {
                         try
                         {

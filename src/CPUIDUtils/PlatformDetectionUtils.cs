@@ -86,8 +86,9 @@ namespace Utils.CPUIDUtils
         }
 
         /// <summary>
-        /// Reads PCSystemType from the first computer system; 1, 2 and 3 map to desktop, mobile and
-        /// server, anything else to None.
+        /// Reads PCSystemType from the first computer system; 1 and 3 (workstation) map to desktop,
+        /// 2 to mobile, 4, 5 and 7 (enterprise, SOHO and performance servers) to server, anything
+        /// else to None.
         /// </summary>
         public static PlatformType GetPlatformChassisType()
         {
@@ -105,10 +106,13 @@ namespace Utils.CPUIDUtils
             switch (chassisType)
             {
                 case 1:
+                case 3:
                     return PlatformType.Desktop;
                 case 2:
                     return PlatformType.Mobile;
-                case 3:
+                case 4:
+                case 5:
+                case 7:
                     return PlatformType.Server;
                 default:
                     return PlatformType.None;

@@ -203,19 +203,19 @@ namespace Utils.GlobalParameter
             }
             else
             {
-                if (_GlobalParameters.ContainsKey(name.ToUpper().Trim()))
+                lock (_GlobalParameterLock)
                 {
-                    lock (_GlobalParameterLock)
+                    if (_GlobalParameters.ContainsKey(name.ToUpper().Trim()))
                     {
                         GlobalParameterData parameter = _GlobalParameters[name.ToUpper().Trim()];
                         parameter.Value = value;
                         parameter.Type = type;
                         _GlobalParameters[name.ToUpper().Trim()] = parameter;
                     }
-                }
-                else
-                {
-                    this.AddGlobalParameter(name, value, type, null);
+                    else
+                    {
+                        this.AddGlobalParameter(name, value, type, null);
+                    }
                 }
             }
         }
