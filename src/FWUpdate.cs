@@ -44,7 +44,7 @@ namespace Utils
             return cleanedInput;
         }
 
-        private string geVersionOfFWUpdateToUse()
+        private string getVersionOfFWUpdateToUse()
         {
             // Only the major number is used, so 8.1 and 8.9 both map to "8.x".
             return _fwVersion.Major.ToString() + ".x"; //only 8.x is supported
@@ -56,7 +56,7 @@ namespace Utils
         public FWUpdate(Version fwVersion) //In case will want to extend version support
         {
             _fwVersion = fwVersion;
-            string fwUpdateVersion = geVersionOfFWUpdateToUse();
+            string fwUpdateVersion = getVersionOfFWUpdateToUse();
             if (fwUpdateVersion == "8.x")
             {
                 string fwUpdatePath = @".\Extensions\Bin\FWUpdate\8.x";

@@ -7,7 +7,7 @@ namespace Utils.Exceptions
 {
     public static class ExceptionExtention
     {
-        private static void ReportUsergLog(Exception exception, IResultLogger reportLogger)
+        private static void ReportUserLog(Exception exception, IResultLogger reportLogger)
         {
 
             if (reportLogger == null)
@@ -28,7 +28,7 @@ namespace Utils.Exceptions
         public static void ReportUserAndDebugLog(this Exception exception, ILog debugLogger, IResultLogger reportLogger)
         {
             exception.ReportToDebugLog(debugLogger);
-            ReportUsergLog(exception, reportLogger);
+            ReportUserLog(exception, reportLogger);
         }
 
         // Adding new messages to the exception.
@@ -37,13 +37,12 @@ namespace Utils.Exceptions
         {
             var newException = exception.AddMessage(message);
             newException.ReportToDebugLog(debugLogger);
-            ReportUsergLog(newException, reportLogger);
+            ReportUserLog(newException, reportLogger);
         }
 
         public static Exception AddMessage(this Exception exception, string message)
         {
-            var newException = new Exception(message, exception);
-            return newException;
+            return new Exception(message, exception);
         }
 
         public static void ReportToDebugLog(this Exception exception, ILog debugLogger)

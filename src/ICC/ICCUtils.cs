@@ -43,7 +43,7 @@ namespace Utils.ICC
         private string BCLK_max_ssc_percent = "max ssc percent";
         private string BCLK_number_of_icc_profiles = "number_of_icc_profiles";
         private string BCLK_failsafe_boot_profile_index = "failsafe_boot_profile_index";
-        private string BCLK_icc_profile_is_selected_byx = "icc_profile_is_selected_by";
+        private string BCLK_icc_profile_is_selected_by = "icc_profile_is_selected_by";
         private string BCLK_current_boot_profile_index = "current_boot_profile_index";
         private string BCLK_Name_Profile = "Name =";
         private string BCLK_clock_id = "clock_id";
@@ -94,7 +94,7 @@ namespace Utils.ICC
                 BCLK_max_ssc_percent = "Max SSC %:";
                 BCLK_number_of_icc_profiles = "Number Of Profiles: ";
                 BCLK_failsafe_boot_profile_index = "Failsafe Profile ID:";
-                BCLK_icc_profile_is_selected_byx = "Profile Changeable at Runtime:";
+                BCLK_icc_profile_is_selected_by = "Profile Changeable at Runtime:";
                 BCLK_current_boot_profile_index = "Current Profile ID:";
                 BCLK_Name_Profile = "Name:";
                 BCLK_icc_boot_status_report = "icc_boot_status_report";
@@ -267,7 +267,7 @@ namespace Utils.ICC
                         result.failsafe_boot_profile_index = Int32.Parse(tmp.Split(BCLK_String_Split)[1].Trim());
                         _logger.DebugFormat("failsafe_boot_profile_index {0}", result.failsafe_boot_profile_index);
                     }
-                    else if (tmp.Contains(BCLK_icc_profile_is_selected_byx))
+                    else if (tmp.Contains(BCLK_icc_profile_is_selected_by))
                     {
                         if (tmp.Split(new char[] { ':' })[1].Trim().Equals("Yes"))
                         {

@@ -67,7 +67,7 @@ namespace Utils.MeInfo
         private readonly string _meInfoPath;
         private static readonly ILog _debugLog = LogManager.GetLogger(typeof(MeInfo));
         private Version _fwVersion;
-        private string _platfromID;
+        private string _platformID;
         private bool _osBits64;
 
         /// <summary>
@@ -81,7 +81,7 @@ namespace Utils.MeInfo
         {
             _meInfoPath = AppDomain.CurrentDomain.BaseDirectory + @"Extensions\Bin\MEInfo\";
             _fwVersion = new Version(DefaultMeVersion);
-            _platfromID = string.Empty;
+            _platformID = string.Empty;
         }
 
         public MeInfo(string version)
@@ -234,24 +234,24 @@ namespace Utils.MeInfo
 
         public void UpdatePlatformID(string platformID)
         {
-            _platfromID = platformID;
+            _platformID = platformID;
         }
 
         private PlatfromDefinitions.SystemTool MeInfoTool
         {
             get
             {
-                if (string.IsNullOrEmpty(_platfromID))
+                if (string.IsNullOrEmpty(_platformID))
                 {
                     var platform = SupportedPlatformsConfigurations.Instance.SupportedPlatforms.FirstOrDefault(s => s.Version.Equals(_fwVersion.ToString()));
 
                     if (platform != null)
-                        _platfromID = platform.ID;
+                        _platformID = platform.ID;
                 }
 
 
-                _debugLog.DebugFormat("<-- getMeInfo platfromID= {0}", _platfromID);
-                return PlatfromDefinitions.SupportedPlatformsConfigurations.Instance.SelectSystemTool(SystemToolType.MEInfo.ToString(), _platfromID.ToString(), "", "");
+                _debugLog.DebugFormat("<-- getMeInfo platformID= {0}", _platformID);
+                return PlatfromDefinitions.SupportedPlatformsConfigurations.Instance.SelectSystemTool(SystemToolType.MEInfo.ToString(), _platformID.ToString(), "", "");
             }
         }
 
@@ -714,8 +714,8 @@ namespace Utils.MeInfo
             {
                 LegacyPowerPackageDetails pkg = conn.PowerPackages.GetPowerPackage();
 
-                SupportedSetPowerPackage powerpackgae = pkg.PowerPackage;
-                var pkgdetails = new PowerPackageDetails(minutes, powerpackgae);
+                SupportedSetPowerPackage powerPackage = pkg.PowerPackage;
+                var pkgdetails = new PowerPackageDetails(minutes, powerPackage);
                 conn.PowerPackages.SetPowerPackage(pkgdetails);
             }
         }
@@ -858,7 +858,7 @@ namespace Utils.MeInfo
             // The MEInfo tool is looked up by the platform whose APSPlatformId is this version.
             var platform = SupportedPlatformsConfigurations.Instance.SupportedPlatforms.FirstOrDefault(s => s.APSPlatformVersion.Equals(platformVersion.ToString()));
             if (platform != null)
-                _platfromID = platform.ID;
+                _platformID = platform.ID;
         }
 
         public void SetLinkPolicyAvailableInS0(ConnectionInfoEX conn)

@@ -101,8 +101,7 @@ namespace Utils.TxeInfo
                 // Colons are stripped from the label for the -feat argument. For example, "FW
                 // Version:" becomes -feat "FW Version".
                 string args = string.Format("-feat \"{0}\"", fieldName.Replace(":", ""));
-                var tmp = RunTxeInfoExecutable(TxeInfoTool.Path, args);
-                return tmp;
+                return RunTxeInfoExecutable(TxeInfoTool.Path, args);
             }
             catch (Exception)
             {
