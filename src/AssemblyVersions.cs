@@ -14,8 +14,7 @@ namespace Utils
         /// </summary>
         public static string GetApplicationPath()
         {
-            string sPath = System.IO.Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
-            return sPath;
+            return System.IO.Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
         }
 
         /// <summary>
@@ -23,8 +22,7 @@ namespace Utils
         /// </summary>
         public static string GetVersion()
         {
-            string sVersion = FileVersionInfo.GetVersionInfo(Assembly.GetEntryAssembly().Location).FileVersion;
-            return sVersion;
+            return FileVersionInfo.GetVersionInfo(Assembly.GetEntryAssembly().Location).FileVersion;
         }
 
         /// <summary>

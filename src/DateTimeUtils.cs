@@ -26,15 +26,13 @@ namespace Utils
         }
         public static CimDateTime DateTimeToCimDateTime(DateTime dt)
         {
-            CimDateTime sTime = new CIMDateTimeAbsolute(String.Format("{0}-{1}-{2}T{3}:{4}:{5}.{6:D6}Z", dt.Year, dt.Month, dt.Day, dt.Hour, dt.Minute, dt.Second, (dt.Millisecond * 1000)));
-            return sTime;
+            return new CIMDateTimeAbsolute(String.Format("{0}-{1}-{2}T{3}:{4}:{5}.{6:D6}Z", dt.Year, dt.Month, dt.Day, dt.Hour, dt.Minute, dt.Second, (dt.Millisecond * 1000)));
         }
 
         public static CimDateTime TimeSpanToCimDateTime(TimeSpan ts)
         {
             // Only days, hours, minutes and whole seconds are carried; milliseconds are dropped.
-            CimDateTime sTime = new CimDateTimeInterval(String.Format("P0Y0M{0}DT{1}H{2}M{3}S", ts.Days, ts.Hours, ts.Minutes, ts.Seconds));
-            return sTime;
+            return new CimDateTimeInterval(String.Format("P0Y0M{0}DT{1}H{2}M{3}S", ts.Days, ts.Hours, ts.Minutes, ts.Seconds));
         }
 
         public static DateTime CimDateTimeToDateTime(CimDateTime cdt)
@@ -55,13 +53,9 @@ namespace Utils
         /// </summary>
         public static string GetTimestamp()
         {
-            DateTime timestamp;
-            string s;
+            DateTime timestamp = DateTime.Now;
 
-            timestamp = DateTime.Now;
-            s = String.Format("{0}{1}{2}_{3}{4}{5}", ((int)timestamp.Year).ToString("D4"), ((int)timestamp.Month).ToString("D2"), ((int)timestamp.Day).ToString("D2"), ((int)timestamp.Hour).ToString("D2"), ((int)timestamp.Minute).ToString("D2"), ((int)timestamp.Second).ToString("D2"));
-
-            return s;
+            return String.Format("{0}{1}{2}_{3}{4}{5}", timestamp.Year.ToString("D4"), timestamp.Month.ToString("D2"), timestamp.Day.ToString("D2"), timestamp.Hour.ToString("D2"), timestamp.Minute.ToString("D2"), timestamp.Second.ToString("D2"));
         }
     }
 }

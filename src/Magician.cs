@@ -15,7 +15,7 @@ namespace Utils
 
         #region Private members
         private const int HEADER = 6;
-        private const int BYTE_LENGHT = 6;
+        private const int BYTE_LENGTH = 6;
         private const int MAGIC_PACKET_LENGTH = 16;
         private const int MAGIC_PORT = 9;
         private static IPAddress broadcastAddr = IPAddress.Parse(Configuration.AppConfig.WakeOnLanAddress);
@@ -41,13 +41,13 @@ namespace Utils
 
             endPoint = new IPEndPoint(broadcastAddr, MAGIC_PORT);
 
-            using (Socket soccket = new Socket(endPoint.AddressFamily, SocketType.Dgram, ProtocolType.Udp))
+            using (Socket socket = new Socket(endPoint.AddressFamily, SocketType.Dgram, ProtocolType.Udp))
             {
                 try
                 {
-                    soccket.EnableBroadcast = true;
-                    soccket.Connect(endPoint);
-                    bytes = soccket.Send(packetPayload, 0, packetPayload.Length, SocketFlags.None);
+                    socket.EnableBroadcast = true;
+                    socket.Connect(endPoint);
+                    bytes = socket.Send(packetPayload, 0, packetPayload.Length, SocketFlags.None);
                     _logger.DebugFormat(String.Format("Magic Packet Length ={0}, Bytes Send = {1}", packetPayload.Length,bytes));
 
                     // Success means the whole payload was handed to the socket; it does not
@@ -65,7 +65,7 @@ namespace Utils
                 }
                 finally
                 {
-                    soccket.Close();
+                    socket.Close();
                 }
             }
         }
@@ -80,7 +80,7 @@ namespace Utils
         /// </summary>
         public static byte[] Mac2Byte(string strMacAddress)
         {
-            byte[] buffer = new byte[BYTE_LENGHT];
+            byte[] buffer = new byte[BYTE_LENGTH];
             string temp;
 
 			if (String.IsNullOrEmpty(strMacAddress))
@@ -107,7 +107,7 @@ namespace Utils
         private static byte[] CreatePayload(byte[] macAddress)
         {
             // 6 + 6 * 16 = 102 bytes: six 0xFF bytes followed by the MAC repeated 16 times.
-            byte[] payload = new byte[HEADER + BYTE_LENGHT * MAGIC_PACKET_LENGTH];
+            byte[] payload = new byte[HEADER + BYTE_LENGTH * MAGIC_PACKET_LENGTH];
 
             if (macAddress == null)
             {
@@ -121,11 +121,11 @@ namespace Utils
 
             for (int i = 0; i < MAGIC_PACKET_LENGTH; i++)
             {
-                for (int j = 0; j < BYTE_LENGHT; j++)
+                for (int j = 0; j < BYTE_LENGTH; j++)
                 {
                     // Repetition i of the MAC starts at offset 6 + 6i, so the last one starts at
                     // 96.
-                    payload[i * BYTE_LENGHT + j + HEADER] = macAddress[j];
+                    payload[i * BYTE_LENGTH + j + HEADER] = macAddress[j];
                 }
             }
 

@@ -7,7 +7,7 @@ using System.IO;
 namespace Utils
 {
     /// <summary>
-    /// Line-oriented helpers split on LINE_SEPERATORS, so text joined only by "\r\n" or "\n" is
+    /// Line-oriented helpers split on LINE_SEPARATORS, so text joined only by "\r\n" or "\n" is
     /// treated as a single line by Range, Tail, Head, LineAmount and the LinesAfter/LinesBefore
     /// methods.
     /// </summary>
@@ -17,7 +17,7 @@ namespace Utils
         /// The separator is the exact three-character sequence CR CR LF, not a set of alternatives;
         /// Split and IndexOf match it only as a whole.
         /// </summary>
-        static string LINE_SEPERATORS = "\r\r\n";
+        static string LINE_SEPARATORS = "\r\r\n";
 
         #region AlignKeyValuePairSB
 
@@ -163,7 +163,7 @@ namespace Utils
             StringBuilder sb = new StringBuilder();
 
             //split to substrings by sep
-            string[] separator = { LINE_SEPERATORS };
+            string[] separator = { LINE_SEPARATORS };
             // StringSplitOptions.None keeps empty lines, so numbering matches the original text
             // even when lines are blank.
             string[] lines = toParse.Split(separator, StringSplitOptions.None);
@@ -189,7 +189,7 @@ namespace Utils
             {
                 sb.Append(lines[i]);
                 // Each line, including the last one returned, is followed by the separator.
-                sb.Append(LINE_SEPERATORS);
+                sb.Append(LINE_SEPARATORS);
             }
 
             //return the lower part
@@ -218,7 +218,7 @@ namespace Utils
             StringBuilder sb = new StringBuilder();
 
             //split to substrings by sep
-            string[] separator = { LINE_SEPERATORS };
+            string[] separator = { LINE_SEPARATORS };
             string[] lines = toParse.Split(separator, StringSplitOptions.None);
 
             #endregion checks and init
@@ -235,7 +235,7 @@ namespace Utils
             for (int i = lines.Length - lineNum; i < lines.Length; i++ )
             {
                 sb.Append(lines[i]);
-                sb.Append(LINE_SEPERATORS);
+                sb.Append(LINE_SEPARATORS);
             }
 
             //return the upper part
@@ -263,7 +263,7 @@ namespace Utils
             StringBuilder sb = new StringBuilder();
 
             //split to substrings by sep
-            string[] separator = { LINE_SEPERATORS };
+            string[] separator = { LINE_SEPARATORS };
             string[] lines = toParse.Split(separator, StringSplitOptions.None);
 
             #endregion checks and init
@@ -280,7 +280,7 @@ namespace Utils
             for (int i = 0; i < lineNum; i++)
             {
                 sb.Append(lines[i]);
-                sb.Append(LINE_SEPERATORS);
+                sb.Append(LINE_SEPARATORS);
             }
             #endregion
             //return lower part
@@ -301,7 +301,7 @@ namespace Utils
                 throw new ArgumentNullException("toParse");
 
             //split to substrings by sep
-            string[] separator = { LINE_SEPERATORS };
+            string[] separator = { LINE_SEPARATORS };
             string[] lines = toParse.Split(separator, StringSplitOptions.None);
             #endregion init
 
@@ -384,7 +384,7 @@ namespace Utils
                     toLookup = toLookup.Substring(lookupPoint + afterString.Length);
 
                     // find the index of the separator
-                    int separatorPoint = toLookup.IndexOf(LINE_SEPERATORS);
+                    int separatorPoint = toLookup.IndexOf(LINE_SEPARATORS);
 
                     // if the seperator was not found
                     if (separatorPoint == -1)
@@ -398,7 +398,7 @@ namespace Utils
                         lineToAdd = toLookup.Substring(0, separatorPoint);
 
                         // cut the string to make the string after the lookup string + separator
-                        toLookup = toLookup.Substring(separatorPoint + LINE_SEPERATORS.Length);
+                        toLookup = toLookup.Substring(separatorPoint + LINE_SEPARATORS.Length);
                     }
                 }
 
@@ -454,7 +454,7 @@ namespace Utils
                     toLookup = toLookup.Substring(lookupPoint + beforeString.Length);
 
                     // find the index of the separator
-                    int separatorPoint = preBeforeString.LastIndexOf(LINE_SEPERATORS);
+                    int separatorPoint = preBeforeString.LastIndexOf(LINE_SEPARATORS);
 
                     // if the seperator was not found
                     if (separatorPoint == -1)
@@ -465,7 +465,7 @@ namespace Utils
                     else
                     {
                         // cut the part before the last separator + separator
-                        lineToAdd = preBeforeString.Substring(separatorPoint + LINE_SEPERATORS.Length);
+                        lineToAdd = preBeforeString.Substring(separatorPoint + LINE_SEPARATORS.Length);
                     }
                 }
 
@@ -538,23 +538,23 @@ namespace Utils
 
             #region get the returned info seperated by a line break
             //find the following line break
-            int seperator = newInfoString.IndexOf("\r\n");
+            int separator = newInfoString.IndexOf("\r\n");
 
             //no line break in this case.
-            if (seperator < 0)
+            if (separator < 0)
             {
                 // take the first \n
-                seperator = newInfoString.IndexOf("\n");
+                separator = newInfoString.IndexOf("\n");
 
                 // still not found, take the whole string
-                if (seperator < 0)
+                if (separator < 0)
                 {
-                    seperator = newInfoString.Length;
+                    separator = newInfoString.Length;
                 }
             }
 
             //finally get the info
-            string result = newInfoString.Substring(0, seperator);
+            string result = newInfoString.Substring(0, separator);
             #endregion
 
             #region handle later edge cases for the result

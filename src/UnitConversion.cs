@@ -21,12 +21,12 @@ namespace Utils
         /// <returns></returns>
         public static double ConvertMilliSecToSec(double milliSeconds)
         {
-            const double MSEC_TO_SECCOND = 1000;
+            const double MSEC_TO_SECOND = 1000;
            // Zero and negative inputs come back unchanged, not divided: -500 returns -500, while
            // 1500 returns 1.5.
            if (milliSeconds > 0)
             {
-                return milliSeconds/MSEC_TO_SECCOND;
+                return milliSeconds/MSEC_TO_SECOND;
             }
            return milliSeconds;
         }

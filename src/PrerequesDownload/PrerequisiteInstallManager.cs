@@ -217,7 +217,7 @@ namespace Utils.PrerequesDownload
         {
             try
             {
-                SaveOriginalParamtersToFile(GetDownloadList());
+                SaveOriginalParametersToFile(GetDownloadList());
                 System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(PrerequisiteList));
                 using (TextWriter writer = new StreamWriter(filePath))
                 {
@@ -281,7 +281,7 @@ namespace Utils.PrerequesDownload
             else
             {
                 configuration = GetDownloadList();
-                SaveOriginalParamtersToFile(configuration);
+                SaveOriginalParametersToFile(configuration);
             }
             return configuration;
         }
@@ -290,7 +290,7 @@ namespace Utils.PrerequesDownload
         /// Method to Save Orginal Configuration for Refreshing Downloads
         /// </summary>
         /// <param name="originalList"></param>
-        private static void SaveOriginalParamtersToFile(PrerequisiteList originalList)
+        private static void SaveOriginalParametersToFile(PrerequisiteList originalList)
         {
             if (!File.Exists(originalfilePath))
             {
