@@ -15,9 +15,7 @@ namespace Utils
         {
             CMDUtility utility = new CMDUtility();
 
-            bool taskOutCode = utility.RunCommandLine(PATH_WCOS, COMMANDWCOS, argument, timeout, out stdOutput, out errOutput);
-
-            return taskOutCode;
+            return utility.RunCommandLine(PATH_WCOS, COMMANDWCOS, argument, timeout, out stdOutput, out errOutput);
         }
 
         /// <summary>
@@ -27,9 +25,7 @@ namespace Utils
         {
             CMDUtility utility = new CMDUtility();         
 
-            bool taskOutCode = utility.RunCommandLine(PATH, COMMAND, argument, timeout, out stdOutput, out errOutput);
- 
-            return taskOutCode;
+            return utility.RunCommandLine(PATH, COMMAND, argument, timeout, out stdOutput, out errOutput);
         }
     }
 }

@@ -16,11 +16,7 @@ namespace Utils
             if (startRoot == null)
                 throw new ArgumentNullException("startRoot");
             string takeSubKey = startRoot.Substring(startRoot.IndexOf("\\") + 1);
-            string stringKeyName = (string)Microsoft.Win32.Registry.LocalMachine.OpenSubKey(takeSubKey).GetValue(stringKey); 
-            
-            return stringKeyName;
-
-     
+            return (string)Microsoft.Win32.Registry.LocalMachine.OpenSubKey(takeSubKey).GetValue(stringKey);
         }
 
         /// <summary>

@@ -123,10 +123,10 @@ namespace Utils
                 _debugLog.Info(string.Format("systemScopeLogFullPath before delete: {0}", logFullFilePath));
                 // Stale tool instances are killed before the old log is deleted, so no earlier run
                 // can hold the file open or write into it during the new run.
-                KillExistingSytemScopeCMDProcesses();
+                KillExistingSystemScopeCMDProcesses();
                 // The old log is deleted first so the File.Exists check after the run can only
                 // find output written by this run.
-                DeletePreviousSysScopelog(logFullFilePath);
+                DeletePreviousSysScopeLog(logFullFilePath);
                 
 
                 try
@@ -183,7 +183,7 @@ namespace Utils
                {
                    // The log is deleted on every path, even after a successful read, so the next
                    // call always starts without a log file.
-                   DeletePreviousSysScopelog(logFullFilePath);
+                   DeletePreviousSysScopeLog(logFullFilePath);
                }
                 stdOut = string.Empty;
                 
@@ -194,7 +194,7 @@ namespace Utils
             
         }
 
-        private void KillExistingSytemScopeCMDProcesses()
+        private void KillExistingSystemScopeCMDProcesses()
         {
             // The tool's process name is the executable name without ".exe", so every running
             // command-line instance is matched and killed before a new run starts.
@@ -213,16 +213,16 @@ namespace Utils
         {
             // The search covers all subfolders and takes the first match; the order of matches is
             // left to the file system.
-            string[] sysScopFile = Directory.GetFiles(sysScopeFolder, AppConfig.SystemScopeOutputFileName, SearchOption.AllDirectories);
+            string[] sysScopeFiles = Directory.GetFiles(sysScopeFolder, AppConfig.SystemScopeOutputFileName, SearchOption.AllDirectories);
             string sysScopePath = string.Empty;
-            if (sysScopFile.Length > 0)
+            if (sysScopeFiles.Length > 0)
             {
-                sysScopePath = sysScopFile[0];
+                sysScopePath = sysScopeFiles[0];
             }
             return sysScopePath ;
         }
 
-        private static void DeletePreviousSysScopelog(string systemScopeLogFullPath)
+        private static void DeletePreviousSysScopeLog(string systemScopeLogFullPath)
         {
             if (File.Exists(systemScopeLogFullPath))
             {

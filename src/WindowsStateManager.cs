@@ -284,7 +284,7 @@ namespace Utils
             // Both cscript calls reuse these output variables; each result is checked before the
             // next call overwrites it.
             string sOutput, sErrorOutput;
-            string WakeOnLanMagicPckt = "";
+            string WakeOnLanMagicPacket = "";
             string EnablePME = "";
             //Set values for registry key we will be changing
             //For Vista and XP
@@ -297,14 +297,14 @@ namespace Utils
             //    0            Disable MPT
             //    1            Enable MPT
             if (Environment.OSVersion.Version.Major <= 5 || (Environment.OSVersion.Version.Major == 6 && Environment.OSVersion.Version.Minor == 0))
-                WakeOnLanMagicPckt = "WakeOn";
+                WakeOnLanMagicPacket = "WakeOn";
             else
-                WakeOnLanMagicPckt = "*WakeOnMagicPacket";
+                WakeOnLanMagicPacket = "*WakeOnMagicPacket";
 
             // Each run sets two values, EnablePME and the wake-on-LAN key; success needs both.
             EnablePME = "EnablePME";
 
-            //set values to match or not match the registry key WakeOnLanMagicPckt/WakeOn
+            //set values to match or not match the registry key WakeOnLanMagicPacket/WakeOn
             //This is the second of two known dependencies - the OS and Driver dependency.
             string valWOLenable4Reg, valEnablePME4Reg;
 
@@ -340,8 +340,8 @@ namespace Utils
             // was cleared by the caller.
             if (File.Exists(OSSetWakeOnLanFilePath))
             {
-                bool recieved_wake_from_off_answer = false;
-                bool recieved_wol_answer = false;
+                bool received_wake_from_off_answer = false;
+                bool received_wol_answer = false;
 
                 using (CMD runCli = new CMD())
                 {
@@ -358,24 +358,24 @@ namespace Utils
                     // not checked.
                     if (sOutput.IndexOf("Successfully set setting") != -1)
                     {
-                        recieved_wake_from_off_answer = true;
+                        received_wake_from_off_answer = true;
                     }
 
                     // configure WOL option
-                    runCli.RunCommandLine(Environment.SystemDirectory, "cscript.exe", "\"" + OSSetWakeOnLanFilePath + "\" 1" + " " + WakeOnLanMagicPckt + " " + valWOLenable4Reg, null, out sOutput, out sErrorOutput);
+                    runCli.RunCommandLine(Environment.SystemDirectory, "cscript.exe", "\"" + OSSetWakeOnLanFilePath + "\" 1" + " " + WakeOnLanMagicPacket + " " + valWOLenable4Reg, null, out sOutput, out sErrorOutput);
                     if (_debugLog.IsDebugEnabled)
                     {
-                        _debugLog.DebugFormat("sending cscript command line for configuring " + WakeOnLanMagicPckt + " with value " + valWOLenable4Reg);
+                        _debugLog.DebugFormat("sending cscript command line for configuring " + WakeOnLanMagicPacket + " with value " + valWOLenable4Reg);
                         _debugLog.DebugFormat("stdoutput: " + sOutput);
                     }
 
                     if (sOutput.IndexOf("Successfully set setting") != -1)
                     {
-                        recieved_wol_answer = true;
+                        received_wol_answer = true;
                     }
 
                     // if both requests were successed 
-                    if (recieved_wake_from_off_answer && recieved_wol_answer)
+                    if (received_wake_from_off_answer && received_wol_answer)
                     {
                         _isSetWakeOnLanSucceed = true;
                     }
@@ -393,15 +393,15 @@ namespace Utils
         private bool setWOLOptionsForLanDriverUsingProset(bool enable)
         {
             string sOutput, sErrorOutput;
-            string WakeOnLanMagicPckt = "";
+            string WakeOnLanMagicPacket = "";
             string EnablePME = "";
            
             // These strings are passed to PROSetCL as setting names and must match its names
             // exactly.
-            WakeOnLanMagicPckt = "Wake On Magic Packet";
+            WakeOnLanMagicPacket = "Wake On Magic Packet";
             EnablePME = "Wake From Power Off";
 
-            //set values to match or not match the registry key WakeOnLanMagicPckt/WakeOn
+            //set values to match or not match the registry key WakeOnLanMagicPacket/WakeOn
             //This is the second of two known dependencies - the OS and Driver dependency.
             string valWOLenable4Reg, valEnablePME4Reg;
 
@@ -430,8 +430,8 @@ namespace Utils
 
             if (File.Exists(OSSetWakeOnLanFilePath))
             {
-                bool recieved_wake_from_off_answer = false;
-                bool recieved_wol_answer = false;
+                bool received_wake_from_off_answer = false;
+                bool received_wol_answer = false;
                 string AdapterSettingsString = "";
 
                 // Command shape: Adapter_SetWakeOnSetting 1 "<setting>" "<Enabled|Disabled>"; the
@@ -453,29 +453,29 @@ namespace Utils
                     // still reports true.
                     if ((sOutput.IndexOf("Successfully set value") != -1) || ((sOutput.IndexOf("Setting value is already set to") != -1)))
                     {
-                        recieved_wake_from_off_answer = true;
+                        received_wake_from_off_answer = true;
                     }
 
 
                     // Built again because the first call's string named the EnablePME setting.
-                    AdapterSettingsString = " Adapter_SetWakeOnSetting 1" + " " + "\"" + WakeOnLanMagicPckt + "\"" + " " + "\"" + valWOLenable4Reg + "\"";
+                    AdapterSettingsString = " Adapter_SetWakeOnSetting 1" + " " + "\"" + WakeOnLanMagicPacket + "\"" + " " + "\"" + valWOLenable4Reg + "\"";
 
                     // configure WOL option
                     runCli.RunCommandLine(null, OSSetWakeOnLanFilePath, AdapterSettingsString, null, out sOutput, out sErrorOutput);
                     if (_debugLog.IsDebugEnabled)
                     {
-                        _debugLog.DebugFormat("sending command line for configuring " + WakeOnLanMagicPckt + " with value " + valWOLenable4Reg);
+                        _debugLog.DebugFormat("sending command line for configuring " + WakeOnLanMagicPacket + " with value " + valWOLenable4Reg);
                         _debugLog.DebugFormat(OSSetWakeOnLanFilePath + AdapterSettingsString);
                         _debugLog.DebugFormat("stdoutput: " + sOutput);
                     }
 
                     if ((sOutput.IndexOf("Successfully set value") != -1) || ((sOutput.IndexOf("Setting value is already set to") != -1)))
                     {
-                        recieved_wol_answer = true;
+                        received_wol_answer = true;
                     }
 
                     // if both requests were successed 
-                    if (recieved_wake_from_off_answer && recieved_wol_answer)
+                    if (received_wake_from_off_answer && received_wol_answer)
                     {
                         _isSetWakeOnLanSucceed = true;
                     }

@@ -57,7 +57,7 @@ namespace Utils.OSUtilities
         private readonly string TOTALVIRTUALMEMORYSIZE = "TotalVirtualMemorySize";
         private readonly string SERVICEPACKMAJORVERSION = "ServicePackMajorVersion";
         private readonly string SERVICEPACKMINORVERSION = "ServicePackMinorVersion";
-        private readonly string CSDVERION = "CSDVersion";
+        private readonly string CSDVERSION = "CSDVersion";
         private readonly string SYSTEMDIRECTORY = "SystemDirectory";
 
         #endregion
@@ -261,7 +261,7 @@ namespace Utils.OSUtilities
                         info.BuildType = obj[BUILDTYPE] != null ? Convert.ToString(obj[BUILDTYPE]) : "N/A";
                         info.CreationClassName = obj[CREATIONCLASSNAME] != null ? Convert.ToString(obj[CREATIONCLASSNAME]) : "N/A";
                         info.CSCreationClassName = obj[CSCREATIONCLASSNAME] != null ? Convert.ToString(obj[CSCREATIONCLASSNAME]) : "N/A";
-                        info.CSDVersion = obj[CSDVERION] != null ? Convert.ToString(obj[CSDVERION]) : "N/A";
+                        info.CSDVersion = obj[CSDVERSION] != null ? Convert.ToString(obj[CSDVERSION]) : "N/A";
                         info.FreePhysicalMemory = obj[FREEPHYSICALMEMORY] != null ? Convert.ToString(obj[FREEPHYSICALMEMORY]) : "N/A";
                         info.FreeVirtualMemory = obj[FREEVIRTUALMEMORY] != null ? Convert.ToString(obj[FREEVIRTUALMEMORY]) : "N/A";
                         info.IsPrimary = obj[PRIMARY] != null ? Convert.ToString(obj[PRIMARY]) : "N/A";

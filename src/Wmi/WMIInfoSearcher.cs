@@ -15,7 +15,7 @@ namespace Utils.Wmi
           /// The value is placed unquoted into every GetFieldFromWMIQuery filter, so rows whose
           /// exitcode equals it are excluded.
           /// </summary>
-          private const string LAST_BOOT_ENBALED_CODE = "1077";
+          private const string LAST_BOOT_ENABLED_CODE = "1077";
         /// <summary>
         /// Prefers ProductVersion over FileVersion. It returns an empty string when the file is
         /// missing or carries neither.
@@ -61,7 +61,7 @@ namespace Utils.Wmi
         {
             // The match is a substring LIKE on the given property. The value is escaped so
             // backslashes and quotes cannot break out of the WQL string literal.
-            string query = string.Format("{0} where ({1} like \"%{2}%\" and exitcode<>{3}) ", queryClassName, searchCratiria, EscapeWqlValue(expectedSearchCratiria), LAST_BOOT_ENBALED_CODE);
+            string query = string.Format("{0} where ({1} like \"%{2}%\" and exitcode<>{3}) ", queryClassName, searchCratiria, EscapeWqlValue(expectedSearchCratiria), LAST_BOOT_ENABLED_CODE);
             return GetWMIFreeQuery(scope, query, fieldNameToReterive);
 
         }
