@@ -259,8 +259,7 @@ namespace Utils
         public string ParsePakageParameterValue(string param)
         {
             GroupCollection groups = Regex.Match(param, PACKAGEPARAM_PATTERN).Groups;
-            var paramResult = groups[PACKAGEPARAM_GROUP].Value;
-            return paramResult ;
+            return groups[PACKAGEPARAM_GROUP].Value;
         }
 
         /// <summary>

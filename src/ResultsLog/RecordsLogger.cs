@@ -12,8 +12,8 @@ namespace Utils.ResultsLog
     /// </summary>
     public class RecordsLogger : IResultLogger, IResultReader
     {
-        bool _watingAction;
-        object _watingActionLock;
+        bool _waitingAction;
+        object _waitingActionLock;
         List<ILoggerRecord> _records;
         object _recordsLock;
         // The record that the next LogResult completes.
@@ -21,8 +21,8 @@ namespace Utils.ResultsLog
         
         public RecordsLogger()
         {
-            _watingAction = false;
-            _watingActionLock = new object();
+            _waitingAction = false;
+            _waitingActionLock = new object();
             _records = new List<ILoggerRecord>();
             _recordsLock = new object();
         }
@@ -112,16 +112,16 @@ namespace Utils.ResultsLog
         {
             get
             {
-                lock (_watingActionLock)
+                lock (_waitingActionLock)
                 {
-                    return _watingAction;
+                    return _waitingAction;
                 }
             }
             protected set
             {
-                lock (_watingActionLock)
+                lock (_waitingActionLock)
                 {
-                    _watingAction = value;
+                    _waitingAction = value;
                 }
             }
         }
