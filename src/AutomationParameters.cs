@@ -38,7 +38,7 @@ namespace Utils
         {
             _AutomationParameterLock = new object();
         }
-        private static void ResetSinglton()
+        private static void ResetSingleton()
         {
             _singleton = null;
         }
@@ -124,7 +124,7 @@ namespace Utils
         public void UpdateParametersFile()
         {
             UpdateAutomationParameter();
-            ResetSinglton();
+            ResetSingleton();
         }
     }
 }

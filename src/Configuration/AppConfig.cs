@@ -403,8 +403,8 @@ namespace Utils.Configuration
             get
             {
                 bool val;
-                var isSucceseeded = bool.TryParse(ConfigurationManager.AppSettings["EnableAPS3USBAutoSwitch"], out val);
-                return isSucceseeded ? val : false;
+                var isSucceeded = bool.TryParse(ConfigurationManager.AppSettings["EnableAPS3USBAutoSwitch"], out val);
+                return isSucceeded ? val : false;
             }
         }
 
@@ -441,8 +441,8 @@ namespace Utils.Configuration
             get
             {
                 bool val;
-                var isSucceseeded = bool.TryParse(ConfigurationManager.AppSettings["KillChildProcess"], out val);
-                return isSucceseeded ? val : false;
+                var isSucceeded = bool.TryParse(ConfigurationManager.AppSettings["KillChildProcess"], out val);
+                return isSucceeded ? val : false;
             }
         }
 
@@ -522,8 +522,8 @@ namespace Utils.Configuration
         {
             get {  
                        bool val;
-                       var isSucceseeded = bool.TryParse(ConfigurationManager.AppSettings["EnableAutomationConfigurationFromGUI"], out val);
-                       return isSucceseeded ? val : false;
+                       var isSucceeded = bool.TryParse(ConfigurationManager.AppSettings["EnableAutomationConfigurationFromGUI"], out val);
+                       return isSucceeded ? val : false;
                 }
         }
         #endregion AppSettings

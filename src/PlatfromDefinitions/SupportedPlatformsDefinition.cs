@@ -131,13 +131,12 @@ namespace Utils.PlatfromDefinitions
                     PackageDirectoryFormatItems pdItem;
                     if (Enum.TryParse(part, out pdItem))
                     {
-                        pdItem = (PackageDirectoryFormatItems)(Enum.Parse(typeof(PackageDirectoryFormatItems), part));
                         switch (pdItem)
                         {
                             case PackageDirectoryFormatItems.SKU:
                                 // Expects a SKU with this ID under the platform. The directory
                                 // name is the SKU's PackageFolder.
-                                var sku = currentPlatform.SKUs.FirstOrDefault(sku1 => sku1.ID.Equals(platformSize.ToString()));
+                                var sku = currentPlatform.SKUs.FirstOrDefault(sku1 => sku1.ID.Equals(platformSize));
 
                                 path = System.IO.Path.Combine(path, sku.PackageFolder);
                                 break;
