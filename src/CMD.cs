@@ -132,13 +132,13 @@ namespace Utils
         {
             _sbStdout = new StringBuilder();
             _sbStderr = new StringBuilder();
-            var rebootFlag = false;
+            var ret = false;
             try
             {
                 _logger.Info("Start to build a processinfo");
                 try
                 {
-                    rebootFlag = SetStartInfo(path, command, args, timeout, user, password);
+                    ret = SetStartInfo(path, command, args, timeout, user, password);
                 }
                 catch (Exception e)
                 {
@@ -147,7 +147,7 @@ namespace Utils
                 }
                 _logger.Info("Finish to build a processinfo");
 
-                return rebootFlag;
+                return ret;
             }
             finally
             {

@@ -16,10 +16,10 @@ namespace Utils
         {
             try
             {
-                var unistallAwsPath = @"C:\Program Files\Intel\AWS\unins000.exe";
-                if (File.Exists(unistallAwsPath))
+                var uninstallAwsPath = @"C:\Program Files\Intel\AWS\unins000.exe";
+                if (File.Exists(uninstallAwsPath))
                 {
-                    using (var proc = Process.Start(unistallAwsPath, "/VERYSILENT /SUPPRESSMSGBOXES"))
+                    using (var proc = Process.Start(uninstallAwsPath, "/VERYSILENT /SUPPRESSMSGBOXES"))
                     {
                         proc.WaitForExit(60 * 1000);
                     }

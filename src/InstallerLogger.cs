@@ -9,7 +9,7 @@ namespace Utils
         /// <summary>
         /// Relative to the system drive root, so the logs go to a fixed folder on the system drive.
         /// </summary>
-        const string LogDirecotyPath = "Intel\\Logs\\PETS\\";
+        const string LogDirectoryPath = "Intel\\Logs\\PETS\\";
         private static readonly object mutex = new object();
 
         static InstallerLogger instance;
@@ -17,7 +17,7 @@ namespace Utils
 
         InstallerLogger()
         {
-            var installerLogsDir = Path.Combine((Path.GetPathRoot(Environment.SystemDirectory)), LogDirecotyPath);
+            var installerLogsDir = Path.Combine((Path.GetPathRoot(Environment.SystemDirectory)), LogDirectoryPath);
             Directory.CreateDirectory(installerLogsDir);
             // The 12-hour "hh" has no AM/PM marker, so a run at 1 AM and one at 1 PM on the same
             // minute get the same name.
